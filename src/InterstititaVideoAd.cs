@@ -1,0 +1,219 @@
+using System;
+using UnityEngine;
+using Tencent.GDT;
+
+/// <summary>
+/// Singleton-style wrapper around one UnifiedInterstitialAd for the video interstitial placement.
+/// Instance is set in Awake, and the nested listener reaches this object through it.
+/// </summary>
+public class InterstititaVideoAd : MonoBehaviour
+{
+    /// <summary>
+    /// Replaced by a new instance on every load. It stays null until the first load is requested.
+    /// </summary>
+    public UnifiedInterstitialAd interstititaVideoAd;
+    /// <summary>
+    /// Set true only by the listener's OnAdLoaded. It is cleared before each load and each show.
+    /// </summary>
+    public bool isInterstitialLoaded;
+    public static InterstititaVideoAd Instance{ get; private set; }
+
+    public event Action InterstitialOnAdLoaded;
+    public event Action InterstitialOnAdShown;
+    public event Action InterstitialOnAdExposured;
+    public event Action InterstitialOnAdClicked;
+    public event Action InterstitialOnAdLeaveApp;
+    public event Action InterstitialOnAdClosed;
+    public event Action InterstitialOnVideoInit;
+    public event Action InterstitialOnVideoLoading;
+    public event Action InterstitialOnVideoStarted;
+    public event Action InterstitialOnVideoPaused;
+    public event Action InterstitialOnVideoCompleted;
+    public event Action InterstitialOnVideoError;
+    public event Action InterstitialOnVideoDetailPageShown;
+    public event Action InterstitialOnVideoDetailPageClosed;
+    public event Action<AdError> InterstitialOnError;
+    /// <summary>
+    /// One listener is shared by every ad instance this component creates.
+    /// </summary>
+    UnifiedInterstitialAdListener unifiedInterstitialAdListener = new UnifiedInterstitialAdListener();
+
+    /// <summary>
+    /// Receives the SDK callbacks. Apart from OnAdLoaded it only logs them, and it raises none of
+    /// the public events declared above.
+    /// </summary>
+    private class UnifiedInterstitialAdListener : IUnifiedInterstitialAdListener
+    {
+        public void OnAdLoaded()
+        {
+            // This goes through the static Instance, so if a second component awakes later, this
+            // flag is set on that component instead.
+            InterstititaVideoAd.Instance.isInterstitialLoaded = true;
+            string message = "InterstititaVideoAd OnAdLoaded";
+            Debug.LogFormat(Constants.tagForLog, message);
+        }
+
+        public void OnError(AdError error)
+        {
+            string message = "InterstititaVideoAd OnError" + error.GetErrorMsg();
+            Debug.LogFormat(Constants.tagForLog, message);
+        }
+
+        public void OnAdShown()
+        {
+            string message = "InterstititaVideoAd OnAdShown";
+            Debug.LogFormat(Constants.tagForLog, message);
+        }
+
+        public void OnAdExposured()
+        {
+            string message = "InterstititaVideoAd OnAdExposured";
+            Debug.LogFormat(Constants.tagForLog, message);
+        }
+
+        public void OnAdClicked()
+        {
+            string message = "InterstititaVideoAd OnAdClicked";
+            Debug.LogFormat(Constants.tagForLog, message);
+        }
+
+        public void OnAdLeaveApp()
+        {
+            string message = "InterstititaVideoAd OnAdLeaveApp";
+            Debug.LogFormat(Constants.tagForLog, message);
+        }
+
+        public void OnAdClosed()
+        {
+            string message = "InterstititaVideoAd OnAdClosed";
+            Debug.LogFormat(Constants.tagForLog, message);
+        }
+
+        public void OnVideoCached()
+        {
+            string message = "InterstititaVideoAd OnVideoCached";
+            Debug.LogFormat(Constants.tagForLog, message);
+        }
+
+        public void OnVideoInit()
+        {
+            string message = "InterstititaVideoAd OnVideoInit";
+            Debug.LogFormat(Constants.tagForLog, message);
+        }
+
+        public void OnVideoLoading()
+        {
+            string message = "InterstititaVideoAd OnVideoLoading";
+            Debug.LogFormat(Constants.tagForLog, message);
+        }
+
+        public void OnVideoStarted()
+        {
+            string message = "InterstititaVideoAd OnVideoStarted";
+            Debug.LogFormat(Constants.tagForLog, message);
+        }
+
+        public void OnVideoPaused()
+        {
+            string message = "InterstititaVideoAd OnVideoPaused";
+            Debug.LogFormat(Constants.tagForLog, message);
+        }
+
+        public void OnVideoCompleted()
+        {
+            string message = "InterstititaVideoAd OnVideoCompleted";
+            Debug.LogFormat(Constants.tagForLog, message);
+        }
+
+        public void OnVideoError()
+        {
+            string message = "InterstititaVideoAd OnVideoError";
+            Debug.LogFormat(Constants.tagForLog, message);
+        }
+
+        public void OnVideoDetailPageShown()
+        {
+            string message = "InterstititaVideoAd OnVideoDetailPageShown";
+            Debug.LogFormat(Constants.tagForLog, message);
+        }
+
+        public void OnVideoDetailPageClosed()
+        {
+            string message = "InterstititaVideoAd OnVideoDetailPageClosed";
+            Debug.LogFormat(Constants.tagForLog, message);
+        }
+    }
+
+    void Awake()
+    {
+        // The last component to awake becomes Instance. The listener needs it set before any load
+        // completes.
+        Instance = this;
+    }
+
+    /// <summary>
+    /// Loads only when no ad object exists yet. Once one has been created, this call does nothing.
+    /// </summary>
+    public void LoadInterstitials()
+    {
+        if (interstititaVideoAd == null)
+        {
+            isInterstitialLoaded = false;
+            LoadVideoAd();
+        }
+    }
+
+    /// <summary>
+    /// Each call adds another subscription, so LoadVideoAd guards it with initiated to subscribe
+    /// only once.
+    /// </summary>
+    public void InitializeInterstitialAds()
+    {
+        InterstitialOnAdClosed += LoadInterstitials;
+    }
+
+    private bool initiated;
+    public void LoadVideoAd()
+    {
+        // Cleared first so a true left over from the previous ad is not read while the new one
+        // loads.
+        isInterstitialLoaded = false;
+        interstititaVideoAd = null;
+        interstititaVideoAd = new UnifiedInterstitialAd(Constants.intersititialVideoPosId);
+        interstititaVideoAd.SetListener(unifiedInterstitialAdListener);
+        // The subscription is hooked up on the first load only. Repeated loads would otherwise add
+        // duplicate handlers.
+        if (!initiated)
+        {
+            initiated = true;
+            InitializeInterstitialAds();
+        }
+        // The listener is attached before the request, so the result of this load is delivered to
+        // it.
+        interstititaVideoAd.LoadAd();
+    }
+
+    /// <summary>
+    /// With no ad object it only logs. It starts a load only if isInterstitialLoaded is already
+    /// true, so otherwise the caller must load first.
+    /// </summary>
+    public void ShowVideoAd()
+    {
+        if (interstititaVideoAd == null)
+        {
+            string str = "Before load InterstititaVideoAd";
+            if (isInterstitialLoaded)
+            {
+                str = "Wait Until InterstititaVideoAd will be loaded";
+                LoadVideoAd();
+            }
+            Debug.LogFormat(Constants.tagForLog, str);
+            return;
+        }
+        // Marked not loaded before showing, so the same ad is not reported ready again.
+        isInterstitialLoaded = false;
+        // Logs the eCPM level the SDK reports for this ad just before it is displayed.
+        Debug.LogFormat(Constants.tagForLog, "InterstititaVideoAd ecpmlevel=" + interstititaVideoAd.GetECPMLevel());
+        interstititaVideoAd.Show();
+    }
+}
