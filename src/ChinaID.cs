@@ -81,7 +81,7 @@ public class ChinaID : UIScreen {
     Button confirm_Button = default;
 
     // 模块域名与ResourcePath
-    private const string host = "https://idenauthen.market.alicloudapi.com";
+    private static readonly string host = Environment.GetEnvironmentVariable("IDENTITY_SERVICE_URL") ?? "https://idenauthen.market.alicloudapi.com";
     private const string path = "/idenAuthentication";
     private const string method = "POST";
 

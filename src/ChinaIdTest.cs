@@ -27,7 +27,7 @@ public class ChinaIdTest: MonoBehaviour
     private string TestID = "110101199001011234";
 
 
-    private const string host = "https://idenauthen.market.alicloudapi.com";
+    private static readonly string host = Environment.GetEnvironmentVariable("IDENTITY_SERVICE_URL") ?? "https://idenauthen.market.alicloudapi.com";
     //身份证实名认证2要素验证地址
     private const string path = "/idenAuthentication";
     //post/get

@@ -87,6 +87,8 @@ public class PlayerBottleManager : MonoBehaviour
     int lastKickFrame = -999;
     int lastCollideFrame = -999;
 
+    private StateMachine<State> fsm;
+
     public static PlayerBottleManager Instance { get; private set; }
     public static State ActiveState => Instance.fsm.State;
 

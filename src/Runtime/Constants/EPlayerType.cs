@@ -32,6 +32,7 @@ namespace Runtime.Constants
         Bottle23,
         Bottle24,
         Bottle25,
-        Bottle26
+        Bottle26,
+        NoneBottle
     }
 }

@@ -21,5 +21,6 @@ namespace Runtime.Constants
         ChinaStartScreen,
         ChinaID,
         ChinaEndTime,
+        Undefined,
     }
 }

@@ -1,0 +1,204 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using EnhancedUI.EnhancedScroller;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Example
+{
+    /// <summary>
+    /// The host's part: starts the game's scene and turns the example's commands into frames,
+    /// touches, clicks, keys and app events.
+    /// </summary>
+    public class Commands
+    {
+        public GameObject Scene { get; private set; }
+
+        /// <summary>Starts the game with its saves in dataPath, as a fresh process would.</summary>
+        public static Commands Start(string dataPath)
+        {
+            Host.Reset(dataPath);
+            Build.SetStatic(typeof(NSGameData.GameData), "instance", null);
+            UiScreenHello.OnConsentDialogShownEvent = null;
+            var commands = new Commands { Scene = World.Build() };
+            Host.LoadScene(commands.Scene);
+            Host.Frame();
+            return commands;
+        }
+
+        /// <summary>Runs one command line; returns false on quit.</summary>
+        public bool Run(string line)
+        {
+            var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+            {
+                return true;
+            }
+            string arg = parts.Length > 1 ? parts[1] : null;
+            string rest = parts.Length > 2 ? parts[2] : null;
+            switch (parts[0])
+            {
+                case "frames": Host.Frames(arg == null ? 1 : int.Parse(arg)); break;
+                case "tap": Tap(); break;
+                case "click": Click(arg, rest); break;
+                case "type": Type(arg, rest ?? ""); break;
+                case "swipe": Top().GetComponentInChildren<EnhancedScroller>().JumpToDataIndex(int.Parse(arg)); break;
+                case "net": Host.SetReachable(arg == "on"); break;
+                case "key":
+                    var key = Enum.Parse<KeyCode>(arg);
+                    Host.PressKey(key);
+                    Host.Frame();
+                    Host.ReleaseKey(key);
+                    Host.Frame();
+                    break;
+                case "pause": Host.Pause(true); break;
+                case "resume": Host.Pause(false); break;
+                case "look": Console.Write(Look()); break;
+                case "quit": return false;
+                default: Console.WriteLine("unknown command: " + line); break;
+            }
+            return !Host.QuitRequested;
+        }
+
+        static UIScreen Top()
+        {
+            return UIController.Instance.TopScreen;
+        }
+
+        /// <summary>A touch on the backdrop, unless a window other than the main menu is on top.</summary>
+        public void Tap()
+        {
+            var top = Top();
+            if (top != null && top.ScreenType != EUIType.MainMenuScreen)
+            {
+                Console.WriteLine("[tap] taken by " + top.ScreenType);
+                return;
+            }
+            StateGameManager.Instance.BackDropClick();
+            GameController.Instance.Backdrop_PointerDown();
+        }
+
+        /// <summary>click Type.Method [arg], or click Name.</summary>
+        public void Click(string target, string arg)
+        {
+            int dot = target.IndexOf('.');
+            if (dot < 0)
+            {
+                ClickNamed(target);
+                return;
+            }
+            var type = typeof(UIController).Assembly.GetType(target.Substring(0, dot));
+            var method = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
+                .First(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == (arg == null ? 0 : 1));
+            object receiver = null;
+            if (!method.IsStatic)
+            {
+                var top = Top();
+                var candidates = (top != null ? top.GetComponentsInChildren<MonoBehaviour>() : new MonoBehaviour[0])
+                    .Concat(UnityEngine.Object.FindObjectsOfType<MonoBehaviour>());
+                receiver = candidates.FirstOrDefault(c => type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy);
+                if (receiver == null)
+                {
+                    Console.WriteLine("[click] no active " + type.Name);
+                    return;
+                }
+            }
+            object[] args = null;
+            if (arg != null)
+            {
+                var p = method.GetParameters()[0].ParameterType;
+                args = new[] { p.IsEnum ? Enum.Parse(p, arg) : Convert.ChangeType(arg, p) };
+            }
+            method.Invoke(receiver, args);
+        }
+
+        void ClickNamed(string name)
+        {
+            var go = Find(name);
+            if (go == null)
+            {
+                Console.WriteLine("[click] no active object " + name);
+                return;
+            }
+            var button = go.GetComponent<Button>();
+            if (button != null)
+            {
+                if (button.interactable)
+                {
+                    button.onClick.Invoke();
+                }
+                else
+                {
+                    Console.WriteLine("[click] " + name + " is not interactable");
+                }
+                return;
+            }
+            foreach (var handler in go.GetComponents<MonoBehaviour>().OfType<IPointerClickHandler>())
+            {
+                handler.OnPointerClick(new PointerEventData(null));
+            }
+        }
+
+        void Type(string name, string text)
+        {
+            var go = Find(name);
+            var field = go != null ? go.GetComponent<InputField>() : null;
+            if (field != null)
+            {
+                field.text = text;
+            }
+            else if (go != null && go.GetComponent<Slider>() != null)
+            {
+                go.GetComponent<Slider>().value = float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            else
+            {
+                Console.WriteLine("[type] no input named " + name);
+            }
+        }
+
+        /// <summary>The active object of that name: on the top screen first, then anywhere.</summary>
+        public GameObject Find(string name)
+        {
+            var top = Top();
+            var all = (top != null ? top.GetComponentsInChildren<Transform>() : new Transform[0])
+                .Concat(UnityEngine.Object.FindObjectsOfType<Transform>());
+            var found = all.FirstOrDefault(t => t.name == name && t.gameObject.activeInHierarchy);
+            return found != null ? found.gameObject : null;
+        }
+
+        /// <summary>What the screen shows: the top screen, its active texts and fills, the bottle.</summary>
+        public string Look()
+        {
+            var text = new System.Text.StringBuilder();
+            var top = Top();
+            text.AppendLine("screen: " + (top != null ? top.ScreenType.ToString() : "none"));
+            var hud = UIController.Instance.Hud;
+            foreach (var root in new Component[] { top, hud != null && hud.gameObject.activeInHierarchy ? hud : null })
+            {
+                if (root == null)
+                {
+                    continue;
+                }
+                foreach (var label in root.GetComponentsInChildren<Text>())
+                {
+                    text.AppendLine("  " + label.name + ": " + label.text);
+                }
+                foreach (var image in root.GetComponentsInChildren<Image>().Where(i => i.fillAmount < 1))
+                {
+                    text.AppendLine("  " + image.name + " fill: " + image.fillAmount.ToString("0.00"));
+                }
+                foreach (var button in root.GetComponentsInChildren<Button>().Where(b => !b.interactable))
+                {
+                    text.AppendLine("  " + button.name + " (disabled)");
+                }
+            }
+            var bottle = PlayerBottleManager.Instance;
+            text.AppendLine("bottle: " + PlayerBottleManager.ActiveState + " at " + bottle.transform.position + ", landings " + bottle.TotalLanded);
+            text.AppendLine("level " + NSGameData.GameData.Instance.ProgressLvl + ", gems " + NSGameData.GameData.Instance.VipGems + ", time scale " + Time.timeScale);
+            return text.ToString();
+        }
+    }
+}

@@ -1,0 +1,300 @@
+using System.Collections;
+using System.Collections.Generic;
+using DG.Tweening;
+using EnhancedUI.EnhancedScroller;
+using UnityEngine;
+using UnityEngine.UI;
+using static Example.Build;
+
+namespace Example
+{
+    /// <summary>
+    /// The canvas with UIController and the screen prefabs of its UISettings: one for every
+    /// EUIType the code shows. Screens that no script of src/ defines are plain UIScreens.
+    /// </summary>
+    public static class Screens
+    {
+        static Transform holder;
+        static PlayersSettings players;
+
+        public static void Canvas(Transform scene, Transform prefabs, StateGameManager state, GameController game, PlayersSettings playersSettings)
+        {
+            holder = prefabs;
+            players = playersSettings;
+            var canvas = Ui("Canvas", scene);
+            var screensRoot = Ui("Screens", canvas.transform);
+            var ui = ScriptableObject.CreateInstance<UISettings>();
+            ui.hudPrefab = Hud();
+            ui.screensPrefabs = new List<UIData>
+            {
+                Data(EUIType.MainMenuScreen, MainMenu()),
+                Data(EUIType.GameOverScreen, Plain(EUIType.GameOverScreen, "Level over")),
+                Data(EUIType.SecondChanceScreen, SecondChance()),
+                Data(EUIType.ShopScreen, Shop()),
+                Data(EUIType.VipReminderScreen, Plain(EUIType.VipReminderScreen, "VIP: more coins every level")),
+                Data(EUIType.WaitingScreen, Plain(EUIType.WaitingScreen, "Please wait")),
+                Data(EUIType.RateUsScreen, RateUs()),
+                Data(EUIType.MapScreen, Map()),
+                Data(EUIType.ExitScreen, Screen<UIExit>(EUIType.ExitScreen, out _).gameObject),
+                Data(EUIType.PauseScreen, Screen<UIPause>(EUIType.PauseScreen, out _).gameObject),
+                Data(EUIType.GdprScreen, Hello()),
+                Data(EUIType.ChinaStartScreen, Plain(EUIType.ChinaStartScreen, "健康游戏忠告")),
+                Data(EUIType.ChinaID, ChinaId()),
+                Data(EUIType.ChinaEndTime, Plain(EUIType.ChinaEndTime, "今日游戏时间已用完 / Your play time for today is up")),
+            };
+            canvas.Add<UIController>().Set("screensRoot", screensRoot).Set("hudRoot", Ui("Hud", canvas.transform))
+                .Set("waitingRoot", Ui("Waiting", canvas.transform)).Set("_uiSettings", ui).Set("gamePlay", game)
+                .Set("_stateGameManager", state).Set("_testScreen", Ui("TestScreen", canvas.transform));
+            canvas.Add<ScreenRefactor>().Set("screenRoot", screensRoot.GetComponent<RectTransform>());
+            canvas.Add<UITutorial>().Set("tint", Ui("TutorialTint", canvas.transform, typeof(Image)));
+        }
+
+        static UIData Data(EUIType type, GameObject prefab)
+        {
+            return new UIData { screenType = type, screenPrefab = prefab };
+        }
+
+        static T Screen<T>(EUIType type, out Transform content) where T : UIScreen
+        {
+            var go = Ui(type.ToString(), holder);
+            content = Ui("Root", go.transform).transform;
+            return go.Add<T>().Set("screenType", type).Set("rootView", content.gameObject);
+        }
+
+        static GameObject Plain(EUIType type, string title)
+        {
+            Screen<UIScreen>(type, out var content);
+            Label("Title", content, title);
+            return content.parent.gameObject;
+        }
+
+        public static Text Label(string name, Transform parent, string text = "")
+        {
+            var label = Ui(name, parent).Add<Text>();
+            label.text = text;
+            return label;
+        }
+
+        static Image Picture(string name, Transform parent, float fill = 1f)
+        {
+            var image = Ui(name, parent).Add<Image>();
+            image.fillAmount = fill;
+            return image;
+        }
+
+        /// <summary>A button wired in the scene to a method of target, as the inspector does.</summary>
+        static Button Press(string name, Transform parent, Object target, string method, object argument = null)
+        {
+            var button = Ui(name, parent).Add<Button>();
+            if (target != null)
+            {
+                button.onClick.AddPersistentListener(target, method, argument);
+            }
+            return button;
+        }
+
+        static GameObject Hud()
+        {
+            var hud = Screen<UiScreenIngame>(EUIType.GamePlayHUD, out var content);
+            var fillRoot = Ui("LevelProgress", content);
+            var fill = fillRoot.Add<UIFill>().Set("labelA", Label("LevelA", fillRoot.transform)).Set("labelB", Label("LevelB", fillRoot.transform))
+                .Set("levelProgress", Picture("Fill", fillRoot.transform, 0));
+            hud.Set("levelProgress", fill).Set("gemsLabel", Label("Gems", content));
+            return hud.gameObject;
+        }
+
+        static GameObject MainMenu()
+        {
+            var menu = Screen<UiScreenMain>(EUIType.MainMenuScreen, out var content);
+            var top = Ui("TopPanel", content);
+            var settings = Ui("Settings", content);
+            var panel = Ui("ButtonsPanel", settings.transform);
+            var sound = Press("Sound", panel.transform, menu, "OnBtnSoundClick");
+            var vibro = Press("Vibro", panel.transform, menu, "OnBtnVibroClick");
+            var back = settings.Add<SettingsBack>().Set("settingsBg", settings.GetComponent<RectTransform>())
+                .Set("buttonsPanel", panel.GetComponent<RectTransform>()).Set("soundButtonTransform", sound.transform)
+                .Set("restorePurchaseButtonTransform", Press("RestorePurchase", panel.transform, menu, "OnBtnRestorePutchaseClick").transform)
+                .Set("vibroButtonTransform", vibro.transform)
+                .Set("rateButtonTransform", Press("Rate", panel.transform, menu, "OnBtnRateClick").transform);
+            menu.Set("topPanelRectTr", top.GetComponent<RectTransform>()).Set("diamondsValueText", Label("Gems", top.transform))
+                .Set("_settingsBack", back).Set("_playersSettings", players)
+                .Set("enoughMoneyIconRoot", Ui("CoinIcon", top.transform))
+                .Set("soundIcon", sound.gameObject.Add<Image>())
+                .Set("soundOnSprite", Art("SoundOn")).Set("soundOffSprite", Art("SoundOff"))
+                .Set("vibroIcon", vibro.gameObject.Add<Image>())
+                .Set("vibroOnSprite", Art("VibroOn")).Set("vibroOffSprite", Art("VibroOff"))
+                .Set("restorePurchaseBtn", Ui("RestorePurchaseBtn", content));
+            Label("Title", content, "Tap to play");
+            Press("SettingsButton", top.transform, menu, "OnBtnSettingsClick");
+            Press("Shop", content, menu, "OnBtnPlayersShopClick");
+            Press("Map", content, menu, "OnBtnMapClick");
+            Press("NoAds", content, menu, "OnBtnNoAdsClick");
+            Press("Vip", content, menu, "OnBtnVipClick");
+            Press("VipMode", content, menu, "OnBtnVipModeClick");
+            Press("Privacy", content, menu, "OnBtnPolicyClick");
+            return menu.gameObject;
+        }
+
+        static GameObject SecondChance()
+        {
+            var fail = Screen<UiScreenFail>(EUIType.SecondChanceScreen, out var content);
+            var chance = Ui("SecondChance", content);
+            fail.Set("noThanksBtn", Press("NoThanks", content, fail, "OnBtnRegretClick").gameObject)
+                .Set("diamondsValueText", Label("Gems", content)).Set("completePercentText", Label("Percent", content))
+                .Set("secondChanceRoot", chance).Set("secondChanceTimeImage", Picture("Countdown", chance.transform))
+                .Set("secondChanceTime", 3f).Set("showThanksDelay", 1f);
+            Press("Continue", chance.transform, fail, "OnContinueClick");
+            return fail.gameObject;
+        }
+
+        static GameObject RateUs()
+        {
+            var rate = Screen<UIRateUs>(EUIType.RateUsScreen, out var content);
+            var stars = new List<Image>();
+            for (int i = 1; i <= 5; i++)
+            {
+                Press("StarButton" + i, content, rate, "OnBtnStarClicked", i);
+                stars.Add(Picture("Star" + i, content));
+            }
+            rate.Set("starsUpvote", stars).Set("btnOk", Press("Ok", content, rate, "OnOkClicked"));
+            Press("Close", content, rate, "OnCloseClicked");
+            return rate.gameObject;
+        }
+
+        static GameObject Map()
+        {
+            var map = Screen<UIMap>(EUIType.MapScreen, out var content);
+            foreach (var room in GamePresets.ROOM_SEQUENCE)
+            {
+                var go = Ui("Room_" + room, content);
+                var button = Press("Button", go.transform, null, null);
+                var level = go.Add<UILevelButton>().Set("roomType", room).Set("button", button)
+                    .Set("buttonIcon", Picture("Icon", go.transform)).Set("buttonOutline", Picture("Outline", go.transform))
+                    .Set("buttonGradient", Picture("Gradient", go.transform))
+                    .Set("activeIcon", Art("IconOn")).Set("inactiveIcon", Art("IconOff"))
+                    .Set("activeOutline", Art("OutlineOn")).Set("inactiveOutline", Art("OutlineOff"))
+                    .Set("activeGradient", Art("GradientOn")).Set("inactiveGradient", Art("GradientOff"));
+                button.onClick.AddPersistentListener(level, "OnButtonClick");
+                for (int i = 0; i < 3; i++)
+                {
+                    var bottle = Ui("Bottle" + i, go.transform);
+                    bottle.Add<UIBottle>().Set("outline", Picture("Outline", bottle.transform)).Set("inline", Picture("Inline", bottle.transform, 0))
+                        .Set("activeOutline", Art("BottleOn")).Set("inactiveOutline", Art("BottleOff"));
+                }
+            }
+            map.Set("levelButtonRoot", content);
+            Press("Exit", content, map, "OnBtnExitClick");
+            return map.gameObject;
+        }
+
+        static GameObject Hello()
+        {
+            var hello = Screen<UiScreenHello>(EUIType.GdprScreen, out var content);
+            var pages = new List<UiScreenHello.HelloPage>();
+            foreach (UiScreenHello.PageType type in System.Enum.GetValues(typeof(UiScreenHello.PageType)))
+            {
+                var page = Ui(type.ToString(), content);
+                Label("Text", page.transform).gameObject.Add<TextReplacer>().Set("term", "Consent/" + type);
+                pages.Add(new UiScreenHello.HelloPage { type = type, body = page });
+            }
+            var select = pages[(int)UiScreenHello.PageType.Select].body.transform;
+            hello.Set("pages", pages.ToArray())
+                .Set("analyticsToggle", Ui("Analytics", select).Add<Toggle>())
+                .Set("advertisingToggle", Ui("Advertising", select).Add<Toggle>());
+            Press("Next", pages[0].body.transform, hello, "DescriptionCanvOn");
+            Press("Next", pages[1].body.transform, hello, "SelectCanvOn");
+            Press("Start", select, hello, "StartHello");
+            Press("Pass", pages[3].body.transform, hello, "WarningPass");
+            return hello.gameObject;
+        }
+
+        static GameObject ChinaId()
+        {
+            var china = Screen<ChinaID>(EUIType.ChinaID, out var content);
+            var popUp = Ui("PopUp", content);
+            china.Set("popUp", popUp).Set("respMessage", Label("Message", popUp.transform))
+                .Set("inputField_name", Ui("Name", content).Add<InputField>())
+                .Set("inputField_ID", Ui("ID", content).Add<InputField>())
+                .Set("confirm_Button", Press("Confirm", content, china, "ConfirmID"));
+            Label("Title", content, "实名认证 / Real-name check");
+            Press("PopUpOk", popUp.transform, china, "ConfirmButton");
+            return china.gameObject;
+        }
+
+        static GameObject Shop()
+        {
+            var shop = Screen<UiScreenVitrine>(EUIType.ShopScreen, out var content);
+            var panel = Ui("Pages", content);
+            var scroller = Ui("Scroller", panel.transform).Add<EnhancedScroller>();
+            scroller.snapping = true;
+            var dots = new List<Image> { Picture("Dot0", panel.transform), Picture("Dot1", panel.transform), Picture("Dot2", panel.transform) };
+            var pages = panel.Add<GroupPlayersPanel>().Set("bgBlurImage", Picture("Blur", content))
+                .Set("listTitleImage", Picture("TitleBack", panel.transform)).Set("listTitleText", Label("Title", panel.transform))
+                .Set("scroller", scroller).Set("itemPrefab", Page()).Set("scrollPageDots", dots);
+            var titles = (IList)pages.Get("titlesData");
+            var titleType = typeof(GroupPlayersPanel).GetNestedType("ScrollTitleData", System.Reflection.BindingFlags.NonPublic);
+            foreach (var (group, term) in new[] { (EPlayerGroupType.ForCurrency, "Shop/ForGems"), (EPlayerGroupType.ForAds, "Shop/ForAds") })
+            {
+                var title = System.Activator.CreateInstance(titleType).Set("PlayerGroupType", group).Set("titleStr", term)
+                    .Set("color", group == EPlayerGroupType.ForCurrency ? new Color(1, 0.9f, 0.2f) : new Color(0.2f, 0.9f, 1)).Set("textColor", Color.black);
+                titles.Add(title);
+            }
+
+            var unlock = Press("Unlock", content, shop, "OnBtnUnlockClick");
+            var pulse = unlock.gameObject.Add<DOTweenAnimation>();
+            pulse.animationType = DOTweenAnimationType.Scale;
+            pulse.target = unlock.transform;
+            pulse.endValueV3 = Vector3.one * 1.1f;
+            pulse.duration = 0.5f;
+            pulse.loops = -1;
+            pulse.loopType = LoopType.Yoyo;
+            pulse.autoPlay = false;
+            var gift = Press("Gift", content, shop, "OnBtnGiftClick");
+            var gems = Label("Gems", content);
+            shop.Set("smallBackTransform", Ui("SmallBack", content).GetComponent<RectTransform>())
+                .Set("currentBottleRoot", Ui("CurrentBottle", content).transform)
+                .Set("unlockRandomButton", unlock).Set("unlockRandomButtonDisable", Ui("UnlockDisabled", unlock.transform))
+                .Set("unlockRandomButtonTween", pulse)
+                .Set("giftAdsButton", gift).Set("giftAdsButtonDisable", Ui("GiftDisabled", gift.transform))
+                .Set("diamondsValueText", gems).Set("_groupPlayersPanel", pages).Set("_playersSettings", players)
+                .Set("flyingGems", FlyingGems(content, gift.transform, gems.transform))
+                .Set("unlockText", Label("Price", unlock.transform)).Set("ad_value_text", Label("AdValue", gift.transform));
+            shop.Set("flying_gems_text", ((CurrencyAnimating)shop.Get("flyingGems")).Get("flyingGemsLabel"));
+            Press("Exit", content, shop, "OnBtnExitClick");
+            return shop.gameObject;
+        }
+
+        /// <summary>One page of nine tiles (a scroller cell).</summary>
+        static GroupPlayersView Page()
+        {
+            var page = Ui("Page", holder);
+            page.GetComponent<RectTransform>().sizeDelta = new Vector2(900, 1200);
+            var tile = Ui("Tile", holder);
+            var item = tile.Add<VitrinePlayerItemView>().Set("bgImage", Picture("Back", tile.transform))
+                .Set("borderImage", Picture("Frame", tile.transform)).Set("instaIconImage", Picture("Social", tile.transform))
+                .Set("vipIconImage", Picture("Vip", tile.transform)).Set("modelRoot", Ui("Model", tile.transform).transform)
+                .Set("_playersSettings", players);
+            var ads = Ui("AdsCount", tile.transform);
+            item.Set("adsCountRoot", ads).Set("adsCountText", Label("Count", ads.transform));
+            return page.Add<GroupPlayersView>().Set("bottlesRoot", Ui("Tiles", page.transform).transform)
+                .Set("bottlesVipRoot", Ui("VipTiles", page.transform).transform)
+                .Set("bottleItemViewPrefab", item).Set("bottleItemViewEmpPrefab", item);
+        }
+
+        static CurrencyAnimating FlyingGems(Transform content, Transform from, Transform to)
+        {
+            var go = Ui("FlyingGems", content);
+            var label = Label("FlyingLabel", go.transform);
+            var fade = label.gameObject.Add<DOTweenAnimation>();
+            fade.animationType = DOTweenAnimationType.LocalMove;
+            fade.target = label.transform;
+            fade.endValueV3 = new Vector3(0, 100, 0);
+            fade.duration = 1f;
+            fade.autoPlay = false;
+            fade.autoKill = false;
+            return go.Add<CurrencyAnimating>().Set("thisTransform", go.GetComponent<RectTransform>())
+                .Set("coinsParticles", Ui("Coins", go.transform).Add<ParticleSystem>()).Set("particleSpeed", 8f)
+                .Set("flyingGemsLabel", label).Set("targetFrom", from.GetComponent<RectTransform>()).Set("targetTo", to.GetComponent<RectTransform>());
+        }
+    }
+}
