@@ -98,7 +98,9 @@ namespace Example
                 var top = Top();
                 var candidates = (top != null ? top.GetComponentsInChildren<MonoBehaviour>() : new MonoBehaviour[0])
                     .Concat(UnityEngine.Object.FindObjectsOfType<MonoBehaviour>());
-                receiver = candidates.FirstOrDefault(c => type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy);
+                var screens = UIController.Instance.ScreensRoot.transform;
+                receiver = candidates.FirstOrDefault(c => type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy
+                    && ((top != null && Under(c.transform, top.transform)) || !Under(c.transform, screens)));
                 if (receiver == null)
                 {
                     Console.WriteLine("[click] no active " + type.Name);
@@ -112,6 +114,18 @@ namespace Example
                 args = new[] { p.IsEnum ? Enum.Parse(p, arg) : Convert.ChangeType(arg, p) };
             }
             method.Invoke(receiver, args);
+        }
+
+        static bool Under(Transform t, Transform root)
+        {
+            for (; t != null; t = t.parent)
+            {
+                if (t == root)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         void ClickNamed(string name)

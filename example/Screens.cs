@@ -198,6 +198,7 @@ namespace Example
                 pages.Add(new UiScreenHello.HelloPage { type = type, body = page });
             }
             var select = pages[(int)UiScreenHello.PageType.Select].body.transform;
+            ((UnityEngine.Events.UnityEvent)hello.Get("showBegin")).AddPersistentListener(pages[0].body, "SetActive", true);
             hello.Set("pages", pages.ToArray())
                 .Set("analyticsToggle", Ui("Analytics", select).Add<Toggle>())
                 .Set("advertisingToggle", Ui("Advertising", select).Add<Toggle>());

@@ -65,6 +65,8 @@ public class GameController : MonoBehaviour
 
         canJump = true;
         NSGameData.GameData.Instance.Save();
+        if (StateGameManager.Instance.FirstBoot) UiScreenHello.OnConsentDialogShownEvent += () => StartCoroutine(ChinaStartScreen());
+        else StartCoroutine(ChinaStartScreen());
     }
 
     public void SetStatusUndefind()

@@ -221,6 +221,7 @@ public class StateGameManager : MonoBehaviour {
     {
         BonusLevels.Roll();
         fsm.ChangeState(State.MainMenu);
+        if (FirstBoot) UIController.ShowWindow(EUIType.GdprScreen);
         canJump = true;
     }
 
@@ -249,6 +250,7 @@ public class StateGameManager : MonoBehaviour {
     public void GameFinish_Enter()
     {
         Debug.Log("[StateGameManager] Game finished enter - TIME SCALE == 0");
+        SessionsPlayedCount++;
         if (GameController.Instance.IsWon)
         {
             IncreaseRoom();

@@ -9,6 +9,11 @@ public class TextReplacer : MonoBehaviour
 {
     [SerializeField] private string term;
 
+    private void OnEnable()
+    {
+        Force();
+    }
+
     public void Force()
     {
         GetComponent<Text>().text = LocalizationManager.GetTermTranslation(term);

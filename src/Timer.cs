@@ -63,6 +63,7 @@ public class Timer : MonoBehaviour
         }
 
         timeEnded = true;
+        UIController.ShowWindow(EUIType.ChinaEndTime);
     }
 
 
@@ -126,11 +127,13 @@ public class Timer : MonoBehaviour
             if (timeElapsed >= playTime)
             {
                 timeEnded = true;
+                UIController.ShowWindow(EUIType.ChinaEndTime);
                 return;
 
             }
 
             timerEnabled = true;    //enable timer
+            StartCoroutine(ExecuteAfterTime(1f));
             
         }
         else if (age >= 18) // >= 18

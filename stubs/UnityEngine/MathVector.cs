@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Vector2 and Vector3 (engine not available here): the members the scripts and
-// stand-ins call, with Unity's semantics (== within 1e-5, ToString "(x.xx, y.yy, z.zz)").
+// stand-ins call, with Unity's semantics (Lerp clamps t, ToString "(x.xx, y.yy, z.zz)").
 using System.Globalization;
 
 namespace UnityEngine

@@ -14,7 +14,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public float mass = 1f;
-        public bool useGravity = true;
         public bool isKinematic;
 
         public Vector3 velocity { get; set; }
