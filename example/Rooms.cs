@@ -68,6 +68,7 @@ namespace Example
                     finish.Add<Finisher>().Set("confettis", Go("Confetti", finish.transform).Add<ParticleSystem>());
                 }
             }
+            Props.Place(room.transform, index);
             return def;
         }
     }
