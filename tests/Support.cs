@@ -35,15 +35,29 @@ namespace Tests
             Directory.SetCurrentDirectory(dir);
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
+            Service(true);
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Service(false);
+            Environment.SetEnvironmentVariable("IDENTITY_SERVICE_URL", "http://127.0.0.1:" + port);
+        }
+
+        static int port;
+
+        /// <summary>Starts or stops the identity service replacement.</summary>
+        public static void Service(bool running)
+        {
+            if (!running)
+            {
+                service.Kill();
+                service.WaitForExit();
+                return;
+            }
             service = Process.Start(new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "IdentityService.dll") + " " + port)
             {
                 RedirectStandardOutput = true,
             });
             service.StandardOutput.ReadLine();
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => service.Kill();
-            Environment.SetEnvironmentVariable("IDENTITY_SERVICE_URL", "http://127.0.0.1:" + port);
         }
 
         /// <summary>The game as a new install starts it, stopped in front of the consent screen.</summary>

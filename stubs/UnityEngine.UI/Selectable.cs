@@ -24,8 +24,17 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
     }
 
-    public class Toggle : Selectable
+    public class Toggle : Selectable, UnityEngine.EventSystems.IPointerClickHandler
     {
+        // A press flips the toggle while it is interactable.
+        public void OnPointerClick(UnityEngine.EventSystems.PointerEventData eventData)
+        {
+            if (interactable)
+            {
+                isOn = !isOn;
+            }
+        }
+
         [Serializable]
         public class ToggleEvent : UnityEvent<bool>
         {
