@@ -16,10 +16,11 @@ namespace Example
     {
         public GameObject Scene { get; private set; }
 
-        /// <summary>Starts the game with its saves in dataPath, as a fresh process would.</summary>
-        public static Commands Start(string dataPath)
+        /// <summary>Starts the game with its saves in dataPath, as a fresh process would; setup runs before the scene loads.</summary>
+        public static Commands Start(string dataPath, Action setup = null)
         {
             Host.Reset(dataPath);
+            setup?.Invoke();
             Build.SetStatic(typeof(NSGameData.GameData), "instance", null);
             UiScreenHello.OnConsentDialogShownEvent = null;
             var commands = new Commands { Scene = World.Build() };
@@ -49,13 +50,14 @@ namespace Example
                 case "key":
                     var key = Enum.Parse<KeyCode>(arg);
                     Host.PressKey(key);
-                    Host.Frame();
+                    Host.Frames(rest == null ? 1 : int.Parse(rest));
                     Host.ReleaseKey(key);
                     Host.Frame();
                     break;
                 case "pause": Host.Pause(true); break;
                 case "resume": Host.Pause(false); break;
                 case "look": Console.Write(Look()); break;
+                case "prop": Props.Near(arg, PlayerBottleManager.Instance.transform); break;
                 case "quit": return false;
                 default: Console.WriteLine("unknown command: " + line); break;
             }
@@ -149,9 +151,15 @@ namespace Example
                 }
                 return;
             }
-            foreach (var handler in go.GetComponents<MonoBehaviour>().OfType<IPointerClickHandler>())
+            // As in Unity, the click goes to the nearest handler up the hierarchy (a tile, for its model).
+            for (var t = go.transform; t != null; t = t.parent)
             {
-                handler.OnPointerClick(new PointerEventData(null));
+                var handlers = t.GetComponents<MonoBehaviour>().OfType<IPointerClickHandler>().ToList();
+                handlers.ForEach(h => h.OnPointerClick(new PointerEventData(null)));
+                if (handlers.Count > 0)
+                {
+                    return;
+                }
             }
         }
 
@@ -210,8 +218,9 @@ namespace Example
                 }
             }
             var bottle = PlayerBottleManager.Instance;
-            text.AppendLine("bottle: " + PlayerBottleManager.ActiveState + " at " + bottle.transform.position + ", landings " + bottle.TotalLanded);
+            text.AppendLine("bottle: " + PlayerBottleManager.ActiveState + " at " + bottle.transform.position + ", landings " + bottle.TotalLanded + ", model " + bottle.GetComponentInChildren<MeshRenderer>()?.name);
             text.AppendLine("level " + NSGameData.GameData.Instance.ProgressLvl + ", gems " + NSGameData.GameData.Instance.VipGems + ", time scale " + Time.timeScale);
+            text.Append(Props.Look());
             return text.ToString();
         }
     }

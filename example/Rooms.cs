@@ -6,9 +6,9 @@ namespace Example
 {
     /// <summary>
     /// The room prefabs of the CompositeLevels asset, laid out so that one tap flips the bottle
-    /// from one platform to the next; a floor on the layer "Ground" lies below. 0 is the start
-    /// room, 1 and 2 middle rooms (2 has a custom wallpaper), 3 ends at a FinishTrigger and 4 at a
-    /// Finisher with confetti.
+    /// from one platform to the next (a second tap in the air overshoots into the gap after it);
+    /// a floor on the layer "Ground" lies below. 0 is the start room, 1 and 2 middle rooms (2 has
+    /// a custom wallpaper), 3 ends at a FinishTrigger and 4 at a Finisher with confetti.
     /// </summary>
     public static class Rooms
     {

@@ -35,8 +35,8 @@ namespace Example
                 Data(EUIType.WaitingScreen, Plain(EUIType.WaitingScreen, "Please wait")),
                 Data(EUIType.RateUsScreen, RateUs()),
                 Data(EUIType.MapScreen, Map()),
-                Data(EUIType.ExitScreen, Screen<UIExit>(EUIType.ExitScreen, out _).gameObject),
-                Data(EUIType.PauseScreen, Screen<UIPause>(EUIType.PauseScreen, out _).gameObject),
+                Data(EUIType.ExitScreen, Dialog<UIExit>(EUIType.ExitScreen, "Leave the game?", true)),
+                Data(EUIType.PauseScreen, Dialog<UIPause>(EUIType.PauseScreen, "Paused")),
                 Data(EUIType.GdprScreen, Hello()),
                 Data(EUIType.ChinaStartScreen, Plain(EUIType.ChinaStartScreen, "健康游戏忠告")),
                 Data(EUIType.ChinaID, ChinaId()),
@@ -118,13 +118,13 @@ namespace Example
                 .Set("rateButtonTransform", Press("Rate", panel.transform, menu, "OnBtnRateClick").transform);
             menu.Set("topPanelRectTr", top.GetComponent<RectTransform>()).Set("diamondsValueText", Label("Gems", top.transform))
                 .Set("_settingsBack", back).Set("_playersSettings", players)
-                .Set("enoughMoneyIconRoot", Ui("CoinIcon", top.transform))
+                .Set("enoughMoneyIconRoot", Label("CoinIcon", top.transform, "coin").gameObject)
                 .Set("soundIcon", sound.gameObject.Add<Image>())
                 .Set("soundOnSprite", Art("SoundOn")).Set("soundOffSprite", Art("SoundOff"))
                 .Set("vibroIcon", vibro.gameObject.Add<Image>())
                 .Set("vibroOnSprite", Art("VibroOn")).Set("vibroOffSprite", Art("VibroOff"))
                 .Set("restorePurchaseBtn", Ui("RestorePurchaseBtn", content));
-            Label("Title", content, "Tap to play");
+            Label("Title", content, "Tap to play").gameObject.Add<LocalizeReplaceFont>().Set("font", new Font("Cyrillic"));
             Press("SettingsButton", top.transform, menu, "OnBtnSettingsClick");
             Press("Shop", content, menu, "OnBtnPlayersShopClick");
             Press("Map", content, menu, "OnBtnMapClick");
@@ -155,6 +155,7 @@ namespace Example
             {
                 Press("StarButton" + i, content, rate, "OnBtnStarClicked", i);
                 stars.Add(Picture("Star" + i, content));
+                Label("Star", stars[i - 1].transform, "*" + i);
             }
             rate.Set("starsUpvote", stars).Set("btnOk", Press("Ok", content, rate, "OnOkClicked"));
             Press("Close", content, rate, "OnCloseClicked");
@@ -167,24 +168,35 @@ namespace Example
             foreach (var room in GamePresets.ROOM_SEQUENCE)
             {
                 var go = Ui("Room_" + room, content);
-                var button = Press("Button", go.transform, null, null);
+                var button = Press(room.ToString(), go.transform, null, null);
                 var level = go.Add<UILevelButton>().Set("roomType", room).Set("button", button)
                     .Set("buttonIcon", Picture("Icon", go.transform)).Set("buttonOutline", Picture("Outline", go.transform))
                     .Set("buttonGradient", Picture("Gradient", go.transform))
                     .Set("activeIcon", Art("IconOn")).Set("inactiveIcon", Art("IconOff"))
                     .Set("activeOutline", Art("OutlineOn")).Set("inactiveOutline", Art("OutlineOff"))
                     .Set("activeGradient", Art("GradientOn")).Set("inactiveGradient", Art("GradientOff"));
-                button.onClick.AddPersistentListener(level, "OnButtonClick");
                 for (int i = 0; i < 3; i++)
                 {
                     var bottle = Ui("Bottle" + i, go.transform);
-                    bottle.Add<UIBottle>().Set("outline", Picture("Outline", bottle.transform)).Set("inline", Picture("Inline", bottle.transform, 0))
+                    bottle.Add<UIBottle>().Set("outline", Picture("Outline", bottle.transform)).Set("inline", Picture(room + "Fill" + i, bottle.transform, 0))
                         .Set("activeOutline", Art("BottleOn")).Set("inactiveOutline", Art("BottleOff"));
                 }
             }
             map.Set("levelButtonRoot", content);
             Press("Exit", content, map, "OnBtnExitClick");
             return map.gameObject;
+        }
+
+        static GameObject Dialog<T>(EUIType type, string title, bool quit = false) where T : UIScreen
+        {
+            var dialog = Screen<T>(type, out var content);
+            Label("Title", content, title);
+            Press("Close", content, dialog, "OnCloseClicked");
+            if (quit)
+            {
+                Press("Quit", content, dialog, "OnQuitClicked");
+            }
+            return dialog.gameObject;
         }
 
         static GameObject Hello()

@@ -30,6 +30,8 @@ namespace Example
             managers.Add<RewardVideoAds>();
             managers.Add<AdsController>();
             managers.Add<IAPManager>();
+            managers.Add<InterstititaVideoAd>();
+            managers.Add<InterstititalNoVideoAd>();
             managers.Add<Timer>().Set("selebrates", new List<int> { 1, 121, 274, 275, 276 });
             var game = managers.Add<GameController>();
             var state = managers.Add<StateGameManager>();

@@ -47,6 +47,7 @@ public class AdsController : MonoBehaviour
         pendingReward = onReward;
         pendingClose = onClose;
         onStart?.Invoke();
+        RewardVideoAds.Instance.isRewardedPlaying = true;
         RewardVideoAds.Instance.ShowRewardVideoAd();
     }
 

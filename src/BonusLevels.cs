@@ -21,5 +21,6 @@ public static class BonusLevels
     internal static void Roll()
     {
         roll = UnityEngine.Random.Range(0, 1f);
+        LavaPlaced = false;
     }
 }

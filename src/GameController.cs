@@ -153,6 +153,8 @@ public class GameController : MonoBehaviour
 
         if (IsWon) SFX.LevelDone();
         else SFX.LevelLose();
+        if (IsWon) AppAnalytics.LevelFinish();
+        else AppAnalytics.LevelFailed();
     }
 
     private void Die_Enter()

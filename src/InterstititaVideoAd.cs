@@ -207,13 +207,13 @@ public class InterstititaVideoAd : MonoBehaviour
                 str = "Wait Until InterstititaVideoAd will be loaded";
                 LoadVideoAd();
             }
-            Debug.LogFormat(Constants.tagForLog, str);
+            Debug.unityLogger.Log(Constants.tagForLog, str);
             return;
         }
         // Marked not loaded before showing, so the same ad is not reported ready again.
         isInterstitialLoaded = false;
         // Logs the eCPM level the SDK reports for this ad just before it is displayed.
-        Debug.LogFormat(Constants.tagForLog, "InterstititaVideoAd ecpmlevel=" + interstititaVideoAd.GetECPMLevel());
+        Debug.unityLogger.Log(Constants.tagForLog, "InterstititaVideoAd ecpmlevel=" + interstititaVideoAd.GetECPMLevel());
         interstititaVideoAd.Show();
     }
 }

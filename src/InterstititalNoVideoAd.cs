@@ -205,12 +205,12 @@ public class InterstititalNoVideoAd : MonoBehaviour
                 str = "Wait Until interstititalNoVideoAd will be loaded";
                 LoadNoVideoAd();
             }
-            Debug.LogFormat(Constants.tagForLog, str);
+            Debug.unityLogger.Log(Constants.tagForLog, str);
             return;
         }
         // Cleared before display so the shown ad is not treated as ready again.
         isInterstitialLoaded = false;
-        Debug.LogFormat(Constants.tagForLog, "UnifiedInterstitialNoVideoAd ecpmlevel=" + interstititalNoVideoAd.GetECPMLevel());
+        Debug.unityLogger.Log(Constants.tagForLog, "UnifiedInterstitialNoVideoAd ecpmlevel=" + interstititalNoVideoAd.GetECPMLevel());
         interstititalNoVideoAd.Show();
     }
 }

@@ -61,18 +61,18 @@ namespace Tests
         }
 
         /// <summary>The game as a new install starts it, stopped in front of the consent screen.</summary>
-        public static Commands Fresh(string dataPath = null)
+        public static Commands Fresh(string dataPath = null, Action setup = null)
         {
             DataPath = dataPath ?? Directory.CreateTempSubdirectory("bottle").FullName;
             Log = new StringWriter();
             Console.SetOut(Log);
-            return Commands.Start(DataPath);
+            return Commands.Start(DataPath, setup);
         }
 
         /// <summary>A new install, past the consent and the real-name check with the given ID.</summary>
-        public static Commands Start(string id = AdultId)
+        public static Commands Start(string id = AdultId, Action setup = null)
         {
-            var game = Fresh();
+            var game = Fresh(null, setup);
             Run(game, "click Next", "click Next", "click Start", "frames 2", "type Name 张三", "type ID " + id, "click Confirm", "frames 2");
             return game;
         }
