@@ -45,7 +45,15 @@ namespace Example
                 case "tap": Tap(); break;
                 case "click": Click(arg, rest); break;
                 case "type": Type(arg, rest ?? ""); break;
-                case "swipe": Top().GetComponentInChildren<EnhancedScroller>().JumpToDataIndex(int.Parse(arg)); break;
+                case "swipe":
+                    var scroller = Top()?.GetComponentInChildren<EnhancedScroller>();
+                    if (scroller == null)
+                    {
+                        Console.WriteLine("[swipe] no scroller on the top screen");
+                        break;
+                    }
+                    scroller.JumpToDataIndex(int.Parse(arg));
+                    break;
                 case "net": Host.SetReachable(arg == "on"); break;
                 case "key":
                     var key = Enum.Parse<KeyCode>(arg);

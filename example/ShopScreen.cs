@@ -40,7 +40,9 @@ namespace Example
             pulse.loopType = LoopType.Yoyo;
             pulse.autoPlay = false;
             var gift = Press("Gift", content, shop, "OnBtnGiftClick");
+            gift.gameObject.At(300, -700);
             var gems = Label("Gems", content);
+            gems.gameObject.At(-400, 850);
             shop.Set("smallBackTransform", Ui("SmallBack", content).GetComponent<RectTransform>())
                 .Set("currentBottleRoot", Ui("CurrentBottle", content).transform)
                 .Set("unlockRandomButton", unlock).Set("unlockRandomButtonDisable", Ui("UnlockDisabled", unlock.transform))
@@ -65,6 +67,7 @@ namespace Example
                 .Set("vipIconImage", Picture("Vip", tile.transform)).Set("modelRoot", Ui("Model", tile.transform).transform)
                 .Set("_playersSettings", players);
             var ads = Ui("AdsCount", tile.transform);
+            ads.SetActive(false);
             item.Set("adsCountRoot", ads).Set("adsCountText", Label("Count", ads.transform));
             return page.Add<GroupPlayersView>().Set("bottlesRoot", Ui("Tiles", page.transform).transform)
                 .Set("bottlesVipRoot", Ui("VipTiles", page.transform).transform)
@@ -75,6 +78,7 @@ namespace Example
         {
             var go = Ui("FlyingGems", content);
             var label = Label("FlyingLabel", go.transform);
+            label.gameObject.SetActive(false);
             var fade = label.gameObject.Add<DOTweenAnimation>();
             fade.animationType = DOTweenAnimationType.LocalMove;
             fade.target = label.transform;

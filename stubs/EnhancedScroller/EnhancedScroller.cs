@@ -1,6 +1,7 @@
 // Stand-in for EnhancedUI.EnhancedScroller (the EnhancedScroller plugin; nothing is drawn): ReloadData
-// builds one cell view per data index through the delegate; JumpToDataIndex moves to a page (tweened
-// over tweenTime, unscaled) and, with snapping on, reports the snap through scrollerSnapped.
+// builds one cell view per data index through the delegate (setting the delegate reloads on the next
+// Update); JumpToDataIndex moves to a page (tweened over tweenTime, unscaled) and, with snapping on,
+// reports the snap through scrollerSnapped.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -41,27 +42,47 @@ namespace EnhancedUI.EnhancedScroller
 
         private readonly List<EnhancedScrollerCellView> cellViews = new List<EnhancedScrollerCellView>();
         private Coroutine jump;
+        private IEnhancedScrollerDelegate scrollerDelegate;
+        private bool reloadData;
 
-        public IEnhancedScrollerDelegate Delegate { get; set; }
+        // Setting the delegate reloads the data on the scroller's next Update.
+        public IEnhancedScrollerDelegate Delegate
+        {
+            get => scrollerDelegate;
+            set
+            {
+                scrollerDelegate = value;
+                reloadData = true;
+            }
+        }
 
         // The data index the scroller rests on (the page shown).
         public int StartDataIndex { get; private set; }
 
         public void ReloadData()
         {
+            reloadData = false;
             foreach (var view in cellViews)
             {
                 Destroy(view.gameObject);
             }
             cellViews.Clear();
             StartDataIndex = 0;
-            int count = Delegate.GetNumberOfCells(this);
+            int count = Delegate == null ? 0 : Delegate.GetNumberOfCells(this);
             for (int i = 0; i < count; i++)
             {
                 var view = Delegate.GetCellView(this, i, i);
                 view.cellIndex = i;
                 view.dataIndex = i;
                 cellViews.Add(view);
+            }
+        }
+
+        private void Update()
+        {
+            if (reloadData)
+            {
+                ReloadData();
             }
         }
 
