@@ -69,8 +69,6 @@ namespace UnityEngine.Events
             m_PersistentCalls.Add(c);
         }
 
-        public void RemoveAllListeners() => Calls.Clear();
-
         private protected void AddCall(Delegate call) => Calls.Add(call);
 
         private protected void RemoveCall(Delegate call) => Calls.RemoveAll(d => d.Equals(call));

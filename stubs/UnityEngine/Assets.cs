@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f;
 
-        public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 
         // Pixels from the bottom-left of the screen; z is the distance in front of the camera.
         public Vector3 WorldToScreenPoint(Vector3 position)

@@ -70,6 +70,5 @@ namespace UnityEngine
         public static void SetScreen(int width, int height, Rect? safeArea = null) => Screen.Set(width, height, safeArea);
 
         public static void SetReachable(bool reachable) => Application.reachable = reachable;
-        public static void SetPlatform(RuntimePlatform platform) => Application.platform = platform;
     }
 }

@@ -21,9 +21,9 @@ namespace Zenject
             return new ConcreteIdBinderGeneric<TContract>(this);
         }
 
-        internal void AddSingle(Type type, object instance)
+        internal void AddSingle(Type type)
         {
-            object single = instance;
+            object single = null;
             bindings[type] = () =>
             {
                 if (single == null)
@@ -62,22 +62,15 @@ namespace Zenject
     public class ConcreteIdBinderGeneric<TContract>
     {
         private readonly DiContainer container;
-        private object instance;
 
         internal ConcreteIdBinderGeneric(DiContainer container)
         {
             this.container = container;
         }
 
-        public ConcreteIdBinderGeneric<TContract> FromInstance(TContract instance)
-        {
-            this.instance = instance;
-            return this;
-        }
-
         public void AsSingle()
         {
-            container.AddSingle(typeof(TContract), instance);
+            container.AddSingle(typeof(TContract));
         }
     }
 
