@@ -29,11 +29,11 @@ public class Microwave : MonoBehaviour
                 collision.gameObject.transform,
                 1f
                 );
-
-                // sharedMaterial swaps the asset reference on the renderer without making a
-                // per-object material copy.
-                microwaveMesh.sharedMaterial = microwaveOnMat;
             }
+
+            // sharedMaterial swaps the asset reference on the renderer without making a
+            // per-object material copy.
+            microwaveMesh.sharedMaterial = microwaveOnMat;
         }
     }
 

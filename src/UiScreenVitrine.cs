@@ -294,6 +294,7 @@ public class UiScreenVitrine : UIScreen
 
                 // Cleared after one grant, so later resumes grant nothing again.
                 instagramClicked = false;
+                UpdateBtnUnlockStatus();
             }
         }
     }

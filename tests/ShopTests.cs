@@ -154,9 +154,9 @@ namespace Tests
         }
 
         [Fact]
-        public void SocialSkinUnlocksOnTheNextReturnOnly()
+        public void SocialSkinUnlocksOnTheNextReturnOnlyAndRaisesThePrice()
         {
-            var game = Shop();
+            var game = Shop(300);
 
             Game.Run(game, "swipe 1", "click Model_Bottle17(Clone)", "pause");
             Assert.Contains("Application.OpenURL: " + GamePresets.INSTAGRAM_URL, Game.Log.ToString());
@@ -164,6 +164,10 @@ namespace Tests
             Game.Run(game, "resume");
             Assert.True(Stored.IsPlayerUnlocked(Bottle17));
             Assert.False(Part(Tile(Bottle17), "Social").activeSelf);
+            // A second skin unlocked: the next one costs more than the 300 gems, so Unlock can't be pressed.
+            var look = game.Look();
+            Assert.Contains("Price: 1000", look);
+            Assert.Contains("Unlock (disabled)", look);
 
             Data.SetPlayerLockStatus(Bottle17, false);
             Game.Run(game, "pause", "resume");
