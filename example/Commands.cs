@@ -39,42 +39,81 @@ namespace Example
             }
             string arg = parts.Length > 1 ? parts[1] : null;
             string rest = parts.Length > 2 ? parts[2] : null;
-            switch (parts[0])
+            try
             {
-                case "frames": Host.Frames(arg == null ? 1 : int.Parse(arg)); break;
-                case "tap": Tap(); break;
-                case "click": Click(arg, rest); break;
-                case "type": Type(arg, rest ?? ""); break;
-                case "swipe":
-                    var scroller = Top()?.GetComponentInChildren<EnhancedScroller>();
-                    if (scroller == null)
-                    {
-                        Console.WriteLine("[swipe] no scroller on the top screen");
+                switch (parts[0])
+                {
+                    case "frames":
+                        if (Number(parts[0], arg ?? "1", out int frames))
+                        {
+                            Host.Frames(frames);
+                        }
                         break;
-                    }
-                    scroller.JumpToDataIndex(int.Parse(arg));
-                    break;
-                case "net": Host.SetReachable(arg == "on"); break;
-                case "key":
-                    var key = Enum.Parse<KeyCode>(arg);
-                    Host.PressKey(key);
-                    Host.Frames(rest == null ? 1 : int.Parse(rest));
-                    Host.ReleaseKey(key);
-                    Host.Frame();
-                    break;
-                case "pause": Host.Pause(true); break;
-                case "resume": Host.Pause(false); break;
-                case "look": Console.Write(Look()); break;
-                case "prop": Props.Near(arg, PlayerBottleManager.Instance.transform); break;
-                case "quit": return false;
-                default: Console.WriteLine("unknown command: " + line); break;
+                    case "tap": Tap(); break;
+                    case "click": Click(arg, rest); break;
+                    case "type": Type(arg, rest ?? ""); break;
+                    case "swipe":
+                        var scroller = Top()?.GetComponentInChildren<EnhancedScroller>();
+                        if (scroller == null)
+                        {
+                            Console.WriteLine("[swipe] no scroller on the top screen");
+                        }
+                        else if (Number(parts[0], arg, out int page))
+                        {
+                            scroller.JumpToDataIndex(page);
+                        }
+                        break;
+                    case "net": Host.SetReachable(arg == "on"); break;
+                    case "key":
+                        if (!Enum.TryParse<KeyCode>(arg, out var key))
+                        {
+                            Console.WriteLine("[key] no key " + arg);
+                        }
+                        else if (Number(parts[0], rest ?? "1", out int held))
+                        {
+                            Host.PressKey(key);
+                            Host.Frames(held);
+                            Host.ReleaseKey(key);
+                            Host.Frame();
+                        }
+                        break;
+                    case "pause": Host.Pause(true); break;
+                    case "resume": Host.Pause(false); break;
+                    case "look": Console.Write(Look()); break;
+                    case "prop":
+                        if (Props.Near(arg, PlayerBottleManager.Instance.transform) == null)
+                        {
+                            Console.WriteLine("[prop] no prop " + arg);
+                        }
+                        break;
+                    case "quit": return false;
+                    default: Console.WriteLine("unknown command: " + line); break;
+                }
             }
+            catch (Exception e)
+            {
+                // What the game's scripts throw while handling input is logged as the engine logs it.
+                Console.Error.WriteLine(e);
+            }
+            // Input is handled inside a frame, so what the command destroyed is gone before the next one.
+            Host.EndInput();
             return !Host.QuitRequested;
         }
 
         static UIScreen Top()
         {
             return UIController.Instance.TopScreen;
+        }
+
+        /// <summary>Whether text is a whole number; if not, says so for the command.</summary>
+        static bool Number(string command, string text, out int number)
+        {
+            if (int.TryParse(text, out number))
+            {
+                return true;
+            }
+            Console.WriteLine("[" + command + "] not a number: " + text);
+            return false;
         }
 
         /// <summary>A touch on the backdrop, unless a window other than the main menu is on top.</summary>
@@ -86,22 +125,27 @@ namespace Example
                 Console.WriteLine("[tap] taken by " + top.ScreenType);
                 return;
             }
-            StateGameManager.Instance.BackDropClick();
             GameController.Instance.Backdrop_PointerDown();
+            StateGameManager.Instance.BackDropClick();
         }
 
         /// <summary>click Type.Method [arg], or click Name.</summary>
         public void Click(string target, string arg)
         {
-            int dot = target.IndexOf('.');
+            int dot = target?.IndexOf('.') ?? -1;
             if (dot < 0)
             {
                 ClickNamed(target);
                 return;
             }
             var type = typeof(UIController).Assembly.GetType(target.Substring(0, dot));
-            var method = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
-                .First(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == (arg == null ? 0 : 1));
+            var method = type?.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
+                .FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == (arg == null ? 0 : 1));
+            if (method == null)
+            {
+                Console.WriteLine(type == null ? "[click] no type " + target.Substring(0, dot) : "[click] no method " + target + (arg == null ? "()" : "(arg)"));
+                return;
+            }
             object receiver = null;
             if (!method.IsStatic)
             {
@@ -121,9 +165,17 @@ namespace Example
             if (arg != null)
             {
                 var p = method.GetParameters()[0].ParameterType;
-                args = new[] { p.IsEnum ? Enum.Parse(p, arg) : Convert.ChangeType(arg, p) };
+                try
+                {
+                    args = new[] { p.IsEnum ? Enum.Parse(p, arg) : Convert.ChangeType(arg, p) };
+                }
+                catch (Exception e) when (e is ArgumentException || e is FormatException || e is InvalidCastException || e is OverflowException)
+                {
+                    Console.WriteLine("[click] " + arg + " is no " + p.Name);
+                    return;
+                }
             }
-            method.Invoke(receiver, args);
+            method.Invoke(receiver, BindingFlags.DoNotWrapExceptions, null, args, null);
         }
 
         static bool Under(Transform t, Transform root)
@@ -181,7 +233,14 @@ namespace Example
             }
             else if (go != null && go.GetComponent<Slider>() != null)
             {
-                go.GetComponent<Slider>().value = float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+                if (float.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float value))
+                {
+                    go.GetComponent<Slider>().value = value;
+                }
+                else
+                {
+                    Console.WriteLine("[type] not a number: " + text);
+                }
             }
             else
             {
@@ -199,7 +258,7 @@ namespace Example
             return found != null ? found.gameObject : null;
         }
 
-        /// <summary>What the screen shows: the top screen, its active texts and fills, the bottle.</summary>
+        /// <summary>What the screen shows: the top screen, its active texts and fills (all of the HUD's), the bottle, the rooms and props.</summary>
         public string Look()
         {
             var text = new System.Text.StringBuilder();
@@ -216,7 +275,7 @@ namespace Example
                 {
                     text.AppendLine("  " + label.name + ": " + label.text);
                 }
-                foreach (var image in root.GetComponentsInChildren<Image>().Where(i => i.fillAmount < 1))
+                foreach (var image in root.GetComponentsInChildren<Image>().Where(i => i.fillAmount < 1 || root == hud))
                 {
                     text.AppendLine("  " + image.name + " fill: " + image.fillAmount.ToString("0.00"));
                 }
@@ -228,6 +287,7 @@ namespace Example
             var bottle = PlayerBottleManager.Instance;
             text.AppendLine("bottle: " + PlayerBottleManager.ActiveState + " at " + bottle.transform.position + ", landings " + bottle.TotalLanded + ", model " + bottle.GetComponentInChildren<MeshRenderer>()?.name);
             text.AppendLine("level " + NSGameData.GameData.Instance.ProgressLvl + ", gems " + NSGameData.GameData.Instance.VipGems + ", time scale " + Time.timeScale);
+            text.Append(Rooms.Look());
             text.Append(Props.Look());
             return text.ToString();
         }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
@@ -43,6 +42,7 @@ namespace Example
             {
                 case "SelfGame": return bottle.gameObject.Add<SelfGame>().gameObject;
                 case "DebugManager": return Go(name, null, typeof(DebugManager));
+                case "ChinaIdTest": return Go(name, null, typeof(ChinaIdTest));
                 case "PremiumPlayer": return Make(name, body, Vector3.zero, Vector3.zero);
                 case "BottleTweaks": return Tweaks(hud, bottle);
                 case "RigidBodyInfoUI":
@@ -50,13 +50,13 @@ namespace Example
                     info.Add<RigidBodyInfoUI>().Set("label", Screens.Label("BodyInfo", info.transform)).Set("body", bottle.GetComponent<Rigidbody>());
                     return Active(info);
             }
-            bool ground = name.EndsWith("Sound");
+            bool ground = name != null && name.EndsWith("Sound");
             var at = body.position + (ground ? new Vector3(1.2f, -0.4f - body.position.y, 0) : new Vector3(-0.45f, -0.2f, 0));
             var room = LevelsControl.Instance.Rooms.FindLast(r => r.SpawnPointPos.x <= at.x) ?? LevelsControl.Instance.Rooms[0];
             return Make(name, room.transform, room.transform.InverseTransformPoint(at), Vector3.one * 0.6f);
         }
 
-        /// <summary>The prop named name at local position at under parent; a size of zero gives no collider.</summary>
+        /// <summary>The prop named name at local position at under parent (null if there is no such prop); a size of zero gives no collider.</summary>
         public static GameObject Make(string name, Transform parent, Vector3 at, Vector3 size)
         {
             made.Add(name);
@@ -116,7 +116,9 @@ namespace Example
                 case "AnimateOnTriggers": box.isTrigger = true; go.Add<AnimateOnTriggers>().Set("animator", go.Add<Animator>()); break;
                 case "TriggerLand": box.isTrigger = true; go.Add<ParticleSystem>(); go.Add<TriggerLand>(); break;
                 case "PremiumPlayer": go.Add<PremiumPlayer>().Set("particles", go.Add<ParticleSystem>()); break;
-                default: throw new ArgumentException("no prop " + name);
+                default:
+                    UnityEngine.Object.Destroy(go);
+                    return null;
             }
             return Active(go);
         }

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Text;
 using UnityEngine;
 using static Example.Build;
 
@@ -7,8 +9,9 @@ namespace Example
     /// <summary>
     /// The room prefabs of the CompositeLevels asset, laid out so that one tap flips the bottle
     /// from one platform to the next (a second tap in the air overshoots into the gap after it);
-    /// a floor on the layer "Ground" lies below. 0 is the start room, 1 and 2 middle rooms (2 has
-    /// a custom wallpaper), 3 ends at a FinishTrigger and 4 at a Finisher with confetti.
+    /// a floor on the layer "Ground" lies below all of them. 0 is the start room (the spawn
+    /// platform), 1 and 2 middle rooms (2 has a custom wallpaper), 3 ends at a FinishTrigger and 4
+    /// at a Finisher with confetti.
     /// </summary>
     public static class Rooms
     {
@@ -18,12 +21,29 @@ namespace Example
             var custom = new Material(Shader.Find("Standard")) { name = "CustomWallpaper" };
             return new List<LevelDef>
             {
-                Room(holder, 0, 3, lava, null),
+                Room(holder, 0, 1, lava, null),
                 Room(holder, 1, 3, lava, null),
                 Room(holder, 2, 2, lava, custom),
                 Room(holder, 3, 2, lava, null),
                 Room(holder, 4, 2, lava, null),
             };
+        }
+
+        /// <summary>For look: each room of the level with its wall, floor and skirting (material and colour, or hidden) and any lava floor.</summary>
+        public static string Look()
+        {
+            var text = new StringBuilder();
+            foreach (var room in LevelsControl.Instance.Rooms.Where(r => r != null))
+            {
+                text.Append("room " + room.name + " from x " + room.SpawnPointPos.x.ToString("0.00") + ":");
+                foreach (var r in room.GetComponentsInChildren<MeshRenderer>().Where(r => r.name == "Wall" || r.name == "Floor" || r.name == "Plintus" || r.name.StartsWith("LavaFloor")))
+                {
+                    var material = r.sharedMaterial;
+                    text.Append(" " + r.name + (r.enabled ? " " + material.name + " " + material.GetColor(r.name == "Wall" ? "_MainColor" : "_Color") : " hidden"));
+                }
+                text.AppendLine();
+            }
+            return text.ToString();
         }
 
         static LevelDef Room(Transform holder, int index, int platforms, GameObject lava, Material wallpaper)
@@ -38,7 +58,7 @@ namespace Example
             {
                 Box("Platform" + i, room.transform, new Vector3(i * World.Step, -0.25f, 0), new Vector3(1.2f, 0.5f, 2), Color.white);
             }
-            var floor = Box("Floor", room.transform, new Vector3(length / 2, -1f, 0), new Vector3(length, 0.6f, 4), new Color(0.5f, 0.5f, 0.5f));
+            var floor = Box("Floor", room.transform, new Vector3((length - World.Step) / 2, -1f, 0), new Vector3(length, 0.6f, 4), new Color(0.5f, 0.5f, 0.5f));
             floor.gameObject.layer = LayerMask.NameToLayer("Ground");
 
             var walls = Go("Walls", room.transform);

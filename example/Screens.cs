@@ -28,7 +28,7 @@ namespace Example
             ui.screensPrefabs = new List<UIData>
             {
                 Data(EUIType.MainMenuScreen, MainMenu()),
-                Data(EUIType.GameOverScreen, Plain(EUIType.GameOverScreen, "Level over")),
+                Data(EUIType.GameOverScreen, GameOver(state)),
                 Data(EUIType.SecondChanceScreen, SecondChance()),
                 Data(EUIType.ShopScreen, Shop()),
                 Data(EUIType.VipReminderScreen, Plain(EUIType.VipReminderScreen, "VIP: more coins every level")),
@@ -66,6 +66,14 @@ namespace Example
             Screen<UIScreen>(type, out var content);
             Label("Title", content, title);
             return content.parent.gameObject;
+        }
+
+        static GameObject GameOver(StateGameManager state)
+        {
+            var over = Screen<UIScreen>(EUIType.GameOverScreen, out var content);
+            Label("Title", content, "Level over");
+            Press("Continue", content, state, "NextRoom");
+            return over.gameObject;
         }
 
         public static Text Label(string name, Transform parent, string text = "")

@@ -11,8 +11,8 @@ namespace Example
     /// </summary>
     public static class World
     {
-        /// <summary>One tap's jump on flat ground: vx 2.615 over the flight time 2 * 11.138 / 25.082.</summary>
-        public const float Step = 2.32f;
+        /// <summary>One tap's jump on flat ground: vx 2.615 over the flight time 2 * 11.138 / 25.082, as the fixed steps land it.</summary>
+        public const float Step = 2.3f;
 
         public static GameObject Build(string root = "Scene")
         {
@@ -89,6 +89,7 @@ namespace Example
             var go = Go("Bottle", scene);
             go.tag = "Player";
             var body = go.Add<Rigidbody>();
+            body.useGravity = false; // PlayerBottleManager.FixedUpdate applies its own gravity
             var box = go.Add<BoxCollider>();
             box.size = new Vector3(0.4f, 1f, 0.4f);
             var model = Go("Model", go.transform);
@@ -100,7 +101,8 @@ namespace Example
             for (int i = 0; i < 6; i++)
             {
                 var pos = new Vector3((i % 2 - 0.5f) * 0.2f, i * 0.15f - 0.4f, 0);
-                shards.Add(Box("Shard" + i, shattered.transform, pos, Vector3.one * 0.15f, Color.white, false));
+                shards.Add(Box("Shard" + i, shattered.transform, pos, Vector3.one * 0.15f, Color.white));
+                shards[i].gameObject.Add<Rigidbody>();
                 poses.Add(pos);
             }
             var shatter = shattered.Add<ShatteredBottleController>().Set("shards", shards).Set("shardsStartPositions", poses);

@@ -122,10 +122,9 @@ namespace Tests
         [Fact]
         public void ChinaIdTestSendsItsRequestOnStart()
         {
-            Game.Start();
-            new GameObject("IdTest").AddComponent<ChinaIdTest>();
+            var game = Game.Start();
             Game.Log.GetStringBuilder().Clear();
-            Host.Frame();
+            Game.Run(game, "prop ChinaIdTest", "frames 2");
             Assert.Contains("\"respCode\":\"4\"", Game.Log.ToString());
         }
 

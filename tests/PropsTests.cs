@@ -45,13 +45,16 @@ namespace Tests
         {
             var game = Game.Start();
             NSGameData.GameData.Instance.ProgressLvl = 1;
-            Game.Run(game, "click StateGameManager.NextRoom", "tap", "frames 60", "tap", "frames 60", "tap", "frames 60");
+            Game.Run(game, "click StateGameManager.NextRoom", "tap", "frames 60");
             var oven = game.Find("Microwave").GetComponent<MeshRenderer>();
             Assert.Equal("MicrowaveOn", oven.sharedMaterial.name);
             Game.Run(game, "tap", "frames 60");
             Assert.Equal("Microwave", oven.sharedMaterial.name);
             Assert.NotNull(game.Find("Insert"));
-            Game.Run(game, "tap", "frames 60", "tap", "frames 60");
+            // A revive puts the bottle back on the microwave: it lights again, its sound stays once.
+            Game.Run(game, "click StateGameManager.RoomReset", "frames 10");
+            Assert.Equal("MicrowaveOn", oven.sharedMaterial.name);
+            Game.Run(game, "tap", "frames 60", "tap", "frames 120");
 
             Assert.True(GameController.Instance.IsWon);
             Assert.Equal(1, Count("RubberDuck: trigger Collide"));
@@ -159,6 +162,26 @@ namespace Tests
             Assert.Equal(name is "TableFalling" or "BoxerDrop", body != null && !body.isKinematic);
         }
 
+        /// <summary>Freed to physics, a prop falls under gravity and comes to rest on what is below it.</summary>
+        [Theory]
+        [InlineData("TableFalling")]
+        [InlineData("DropChair")]
+        [InlineData("BoxerDrop")]
+        [InlineData("Ball")]
+        public void FreedPropsFallAndComeToRest(string name)
+        {
+            Game.Start();
+            var body = Near(name).GetComponent<Rigidbody>();
+            Host.Frames(70);
+            float rest = body.position.y;
+            body.position += new Vector3(0, 2, 0);
+            Host.Frames(90);
+
+            Assert.False(body.isKinematic);
+            Assert.Equal(rest, body.position.y, 2);
+            Assert.Equal(0, body.velocity.y, 3);
+        }
+
         [Theory]
         [InlineData("ForwardBackMove", 'x', 2f, 4f)]
         [InlineData("TopBotMover", 'y', 2.5f, 3.5f)]
@@ -226,8 +249,16 @@ namespace Tests
             }
             Assert.Equal(LayerMask.NameToLayer("IgnoreCollision"), toasts[0].gameObject.layer);
             Host.Frames(2);
-            Assert.All(toasts, t => Assert.True(!t.isKinematic && t.velocity.y == 5 && t.angularVelocity.x < 0 && t.gameObject.layer == 0));
+            Assert.All(toasts, t => Assert.True(!t.isKinematic && t.velocity.y > 4 && t.angularVelocity.x < 0 && t.gameObject.layer == 0));
             Assert.Equal(new[] { "Toaster" }, MasterAudio.Played);
+            // Gravity brings them back down.
+            float launched = toasts[0].position.y, top = launched;
+            for (int i = 0; i < 120; i++, Host.Frame())
+            {
+                top = Math.Max(top, toasts[0].position.y);
+            }
+            Assert.InRange(top - launched, 1f, 1.5f);
+            Assert.True(toasts[0].position.y < top - 1f);
 
             toaster.SetActive(false);
             Assert.All(toasts, t => Assert.True(t.isKinematic && t.gameObject.layer == LayerMask.NameToLayer("IgnoreCollision")));

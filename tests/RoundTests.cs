@@ -35,10 +35,10 @@ namespace Tests
             Assert.True(done());
         }
 
-        /// <summary>Seven flips from the start reach the finish.</summary>
-        static void Finish(Commands game)
+        /// <summary>Flips from the start (or from taps platforms on) to the finish: the fifth reaches it.</summary>
+        static void Finish(Commands game, int taps = 5)
         {
-            Taps(game, 6);
+            Taps(game, taps - 1);
             Game.Run(game, "tap");
             Until(() => GameController.Instance.IsWon);
         }
@@ -60,7 +60,7 @@ namespace Tests
 
             Assert.Contains("[AppAnalytics::LevelStart]", Game.Log.ToString());
             Assert.False(WallTitle.Instance.gameObject.activeSelf);
-            Assert.Contains("Jump", MasterAudio.Played);
+            Assert.Equal(1, Jumps);
             Assert.Equal(landed + 1, Bottle.TotalLanded);
             Assert.Equal(World.Step, Bottle.transform.position.x, 1);
             var look = game.Look();
@@ -73,9 +73,10 @@ namespace Tests
         }
 
         [Fact]
-        public void TheFinishWinsTheLevelAndPaysCoinsThenTheNextRoomIsBuilt()
+        public void TheFinishWinsTheLevelAndPaysCoinsThenContinueBuildsTheNextLevelWithItsLavaRoll()
         {
             var game = Game.Start();
+            RemoteSettingsProvider.Instance.FLOOR_IS_LAVA_EVERY_X_LEVEL = 2;
 
             Finish(game);
 
@@ -88,9 +89,16 @@ namespace Tests
             Assert.Equal(25, GameData.Instance.VipGems);
             Assert.Equal(EUIType.GameOverScreen, Game.Top);
 
-            Game.Run(game, "click StateGameManager.NextRoom", "frames 2");
+            Game.Run(game, "click Continue", "frames 2");
             Assert.Equal(EUIType.MainMenuScreen, Game.Top);
             Assert.Equal(new[] { "Room0(Clone)", "Room2(Clone)", "Room4(Clone)" }, LevelsControl.Instance.Rooms.Select(r => r.name));
+            // The rooms that Continue builds twice over are gone before they start: the ones kept take the lava and the colours.
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "LavaFloor(Clone)");
+            var walls = LevelsControl.Instance.Rooms.Select(r => (Renderer)r.GetComponentInChildren<RoomColorizer>().Get("wallRender")).ToArray();
+            Assert.Equal(StateGameManager.Instance.levelColors[0].configColors[1].wallColor, walls[0].sharedMaterial.GetColor("_MainColor"));
+            Assert.True(walls[0].enabled);
+            Assert.Equal("CustomWallpaper", walls[1].sharedMaterial.name);
+            Assert.False(walls[2].enabled);
         }
 
         [Fact]
@@ -107,28 +115,35 @@ namespace Tests
             Assert.Contains("[AppAnalytics::LevelFinish]</color> False", Game.Log.ToString());
             Assert.Equal(1, StateGameManager.Instance.SessionCrashed);
             float cam = Cam.position.x;
+            var pieces = shards.GetComponentsInChildren<Rigidbody>();
+            var broke = pieces.Select(p => p.position.y).ToArray();
 
             Until(() => On(EUIType.SecondChanceScreen));
             Assert.Equal(cam, Cam.position.x);
+            // The shards fell and lie still; the percent is how far into room 1 the bottle broke.
+            Assert.All(pieces.Zip(broke), p => Assert.True(p.First.position.y < p.Second && p.First.velocity.sqrMagnitude < 1e-6f));
+            Assert.Contains("Percent: 86%", game.Look());
             Assert.Null(game.Find("NoThanks"));
             Game.Run(game, "frames 61");
             Assert.NotNull(game.Find("NoThanks"));
 
             Game.Run(game, "click UiScreenFail.OnContinueClick", "frames 2");
             Assert.Equal(State.Grounded, PlayerBottleManager.ActiveState);
-            Assert.Equal(0, Bottle.transform.position.x, 2);
-            Finish(game);
+            Assert.Equal(World.Step, Bottle.transform.position.x, 2);
+            Finish(game, 4);
         }
 
-        [Fact]
-        public void RestartAfterGameOverPutsTheSameRoomsBackWithTheBottleAtTheStart()
+        [Theory]
+        [InlineData("Continue")]
+        [InlineData("StateGameManager.RoomRestart")]
+        public void ContinueOrRestartAfterALossPutsTheSameRoomsBackWithTheBottleAtTheStart(string press)
         {
             var game = Game.Start();
             var rooms = LevelsControl.Instance.Rooms.Select(r => r.name).ToArray();
             Crash(game);
             Until(() => On(EUIType.GameOverScreen));
 
-            Game.Run(game, "click StateGameManager.RoomRestart", "frames 2");
+            Game.Run(game, "click " + press, "frames 2");
 
             Assert.Equal(EUIType.MainMenuScreen, Game.Top);
             Assert.Equal(rooms, LevelsControl.Instance.Rooms.Select(r => r.name));
@@ -139,20 +154,14 @@ namespace Tests
         }
 
         [Fact]
-        public void ALavaRollPlacesOneLavaFloorAndACustomWallpaperHidesTheLaterRooms()
+        public void EachLavaRollPlacesOneLavaFloor()
         {
             var game = Game.Start();
             RemoteSettingsProvider.Instance.FLOOR_IS_LAVA_EVERY_X_LEVEL = 2;
             GameData.Instance.GamesInSession = 1;
-            GameData.Instance.ProgressLvl = 1;
 
             Game.Run(game, "click StateGameManager.NextRoom", "frames 2");
-
             Assert.Single(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "LavaFloor(Clone)");
-            var walls = LevelsControl.Instance.Rooms.Select(r => (Renderer)r.GetComponentInChildren<RoomColorizer>().Get("wallRender")).ToArray();
-            Assert.Equal(StateGameManager.Instance.levelColors[0].configColors[1].wallColor, walls[0].sharedMaterial.GetColor("_MainColor"));
-            Assert.Equal("CustomWallpaper", walls[1].sharedMaterial.name);
-            Assert.False(walls[2].enabled);
 
             GameData.Instance.GamesInSession = 3;
             Game.Run(game, "click StateGameManager.NextRoom", "frames 2");

@@ -22,6 +22,20 @@ namespace Tests
         }
 
         [Fact]
+        public void AMistypedCommandSaysWhatWasWrongAndTheGameGoesOn()
+        {
+            var game = Game.Start();
+
+            Game.Log.GetStringBuilder().Clear();
+
+            Game.Run(game, "click Foo.Bar", "click UIController.Nope", "prop Nope", "key Foo", "frames x", "swipe 1");
+
+            Assert.Equal(new[] { "[click] no type Foo", "[click] no method UIController.Nope()", "[prop] no prop Nope", "[key] no key Foo", "[frames] not a number: x", "[swipe] no scroller on the top screen" },
+                Game.Log.ToString().Split(System.Environment.NewLine, System.StringSplitOptions.RemoveEmptyEntries));
+            Assert.Contains("screen: MainMenuScreen", game.Look());
+        }
+
+        [Fact]
         public void SavedGemsShowAtTheNextStart()
         {
             Game.Start();

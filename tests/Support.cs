@@ -16,7 +16,19 @@ namespace Tests
     public static class Game
     {
         public const string AdultId = "110101199003073511";
-        public const string MinorId = "440305201506150024";
+        /// <summary>Born 15 years ago today, so a minor whatever the date.</summary>
+        public static readonly string MinorId = WithCheckDigit("440305" + DateTime.Today.AddYears(-15).ToString("yyyyMMdd") + "002");
+
+        // GB 11643: the 17 digits weighted by 2^(17-i) mod 11, the sum mod 11 picking the check character.
+        static string WithCheckDigit(string digits)
+        {
+            int sum = 0;
+            for (int i = 0; i < 17; i++)
+            {
+                sum += (digits[i] - '0') * ((1 << (17 - i)) % 11);
+            }
+            return digits + "10X98765432"[sum % 11];
+        }
 
         static Process service;
 

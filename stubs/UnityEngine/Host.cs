@@ -53,6 +53,9 @@ namespace UnityEngine
             for (int i = 0; i < n; i++) Engine.Frame();
         }
 
+        // Input is handled inside a frame: what it destroyed is gone at that frame's end, before the next frame.
+        public static void EndInput() => Engine.DestroyPending();
+
         public static void PressKey(KeyCode key) => Input.Set(key, true);
         public static void ReleaseKey(KeyCode key) => Input.Set(key, false);
 

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's Mathf, Random, Color and Rect (engine not available here): the members the
 // code calls, with Unity's semantics (Lerp clamps t, Random.Range(int, int) excludes max).
 using System;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -49,6 +50,8 @@ namespace UnityEngine
         public static Color black => new Color(0, 0, 0);
         public static Color red => new Color(1, 0, 0);
         public static Color blue => new Color(0, 0, 1);
+
+        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
     }
 
     public struct Rect

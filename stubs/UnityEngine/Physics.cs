@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's physics (engine not available here): Rigidbody, Collider, BoxCollider,
 // Collision, ContactPoint, ForceMode and Physics.Simulate, which the frame loop calls after each
-// FixedUpdate pass. Plain rules: forces and velocities integrate explicitly, no built-in gravity;
+// FixedUpdate pass. Plain rules: forces, gravity (for bodies that use it) and velocities integrate explicitly;
 // colliders are axis-aligned world boxes (rotation ignored); a dynamic body is pushed out of what it
 // touches along the axis of least penetration and loses its velocity into the surface (no bounce, no
 // friction); contacts and triggers send Enter/Exit messages to both sides.
@@ -15,6 +15,7 @@ namespace UnityEngine
     {
         public float mass = 1f;
         public bool isKinematic;
+        public bool useGravity = true;
 
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
@@ -71,7 +72,7 @@ namespace UnityEngine
             if (moveRot.HasValue) transform.rotation = moveRot.Value;
             if (!isKinematic)
             {
-                velocity += accel * dt + deltaV;
+                velocity += (useGravity ? accel + Physics.gravity : accel) * dt + deltaV;
                 var w = angularVelocity + angAccel * dt + deltaW;
                 var max = Mathf.Abs(maxAngularVelocity);
                 angularVelocity = w = w.sqrMagnitude > max * max ? w.normalized * max : w;
@@ -143,6 +144,8 @@ namespace UnityEngine
     public static class Physics
     {
         const float ContactOffset = 0.01f;
+
+        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 
         // A pair of colliders in touch, lower collider id first; Contact is null for a trigger pair, else the
         // contact as A sees it (normal toward A).
