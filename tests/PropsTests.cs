@@ -197,10 +197,12 @@ namespace Tests
                 var v = prop.transform.position - prop.transform.parent.position;
                 float x = axis == 'x' ? v.x : v.y;
                 min = Math.Min(min, x);
-                if (x > max + 1e-4f)
+                // The first peak comes within 4 s, the next one not before 6 s.
+                if (i <= 250 && x > max)
                 {
-                    (max, top) = (x, i / 60f);
+                    top = i / 60f;
                 }
+                max = Math.Max(max, x);
             }
 
             Assert.Equal(-0.5f, min, 2);
