@@ -33,7 +33,7 @@ namespace Example
         public static string Look()
         {
             var text = new StringBuilder();
-            foreach (var room in LevelsControl.Instance.Rooms.Where(r => r != null))
+            foreach (var room in LevelsControl.Instance.Rooms)
             {
                 text.Append("room " + room.name + " from x " + room.SpawnPointPos.x.ToString("0.00") + ":");
                 foreach (var r in room.GetComponentsInChildren<MeshRenderer>().Where(r => r.name == "Wall" || r.name == "Floor" || r.name == "Plintus" || r.name.StartsWith("LavaFloor")))

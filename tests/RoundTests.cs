@@ -35,7 +35,7 @@ namespace Tests
             Assert.True(done());
         }
 
-        /// <summary>Flips from the start (or from taps platforms on) to the finish: the fifth reaches it.</summary>
+        /// <summary>Taps flips to the finish (five from the start) and waits for the win.</summary>
         static void Finish(Commands game, int taps = 5)
         {
             Taps(game, taps - 1);

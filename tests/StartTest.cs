@@ -25,7 +25,6 @@ namespace Tests
         public void AMistypedCommandSaysWhatWasWrongAndTheGameGoesOn()
         {
             var game = Game.Start();
-
             Game.Log.GetStringBuilder().Clear();
 
             Game.Run(game, "click Foo.Bar", "click UIController.Nope", "prop Nope", "key Foo", "frames x", "swipe 1");
