@@ -379,6 +379,17 @@ namespace Tests
             Host.Frames(200);
             Retouch(prop);
             Assert.Equal(1, Count(log));
+            if (name == "Board")
+            {
+                // The nudged blocks drop through the trigger board and rest on the platform (top at y 0).
+                Host.Frames(60);
+                foreach (var block in new[] { "Block1", "Block2" })
+                {
+                    var body = Part(prop, block).GetComponent<Rigidbody>();
+                    Assert.Equal(0.1f, body.position.y, 2);
+                    Assert.Equal(0, body.velocity.y, 3);
+                }
+            }
             prop.SetActive(false);
             prop.SetActive(true);
             Retouch(prop);
