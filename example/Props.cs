@@ -72,7 +72,7 @@ namespace Example
                 case "Sounder": go.Add<Sounder>().Set("thisAnimator", go.Add<Animator>()); break;
                 case "Board":
                     box.isTrigger = true;
-                    go.Add<Board>().Set("block1", Body(Part("Block1", go, -0.2f, 0.4f, collider: true), false)).Set("block2", Body(Part("Block2", go, 0.2f, 0.4f, collider: true), false));
+                    go.Add<Board>().Set("block1", Body(Part("Block1", go, -0.2f, 0.4f, collider: true), false)).Set("block2", Body(Part("Block2", go, 0f, 0.4f, collider: true), false));
                     break;
                 case "BathroomDor": go.Add<BathroomDor>().Set("dor", Part("Door", go, 0, 0).transform).Set("water", Part("Water", go, 0, -0.2f, false)); break;
                 case "GarageCabinet": go.Add<GarageCabinet>().Set("dorLeft", Part("DoorLeft", go, -0.15f, 0).transform).Set("dorRight", Part("DoorRight", go, 0.15f, 0).transform); break;

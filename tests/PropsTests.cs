@@ -376,12 +376,14 @@ namespace Tests
         {
             Game.Start();
             var prop = Near(name);
+            var start = name == "Board" ? new[] { Part(prop, "Block1").localPosition, Part(prop, "Block2").localPosition } : null;
             Host.Frames(200);
             Retouch(prop);
             Assert.Equal(1, Count(log));
             if (name == "Board")
             {
-                // The nudged blocks drop through the trigger board and rest on the platform (top at y 0).
+                // The nudged blocks drop through the trigger board and rest on the platform (top at y 0);
+                // Block1 was pushed back and Block2 to the right, each by more than float noise.
                 Host.Frames(60);
                 foreach (var block in new[] { "Block1", "Block2" })
                 {
@@ -389,6 +391,8 @@ namespace Tests
                     Assert.Equal(0.1f, body.position.y, 2);
                     Assert.Equal(0, body.velocity.y, 3);
                 }
+                Assert.True(Part(prop, "Block1").localPosition.z < start[0].z - 0.05f);
+                Assert.True(Part(prop, "Block2").localPosition.x > start[1].x + 0.05f);
             }
             prop.SetActive(false);
             prop.SetActive(true);
