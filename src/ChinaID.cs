@@ -169,20 +169,20 @@ public class ChinaID : UIScreen {
         httpRequest.ContentType = "application/x-www-form-urlencoded; charset=UTF-8";
         UnityEngine.Debug.LogWarning("httpRequest. Method, Headers, ContentType ");
 
-        // The body must be written and its stream closed before GetResponse, or it is not sent.
-        if(0 < bodys.Length) {
-            byte[] data = Encoding.UTF8.GetBytes(bodys);
-            using(Stream stream = httpRequest.GetRequestStream()) {
-                stream.Write(data, 0, data.Length);
-            }
-            UnityEngine.Debug.LogWarning("0 < bodys.Length");
-        }
-        UnityEngine.Debug.LogWarning(string.Join(", ", httpRequest.Headers.AllKeys));
-
         // An error status still throws, but its WebException carries the response, so respCode and
-        // respMessage are read on error statuses too. On connection failures ex.Response is null,
-        // which leads to the empty-response branch.
+        // respMessage are read on error statuses too. On connection failures, also while the body
+        // is written, ex.Response is null, which leads to the empty-response branch.
         try {
+            // The body must be written and its stream closed before GetResponse, or it is not sent.
+            if(0 < bodys.Length) {
+                byte[] data = Encoding.UTF8.GetBytes(bodys);
+                using(Stream stream = httpRequest.GetRequestStream()) {
+                    stream.Write(data, 0, data.Length);
+                }
+                UnityEngine.Debug.LogWarning("0 < bodys.Length");
+            }
+            UnityEngine.Debug.LogWarning(string.Join(", ", httpRequest.Headers.AllKeys));
+
             serverResponse = (HttpWebResponse) httpRequest.GetResponse();
         }
         catch(WebException ex) {
@@ -203,6 +203,7 @@ public class ChinaID : UIScreen {
         Debug.Log(serverResponse.Headers);
 
         string serverResponceObject = new StreamReader(serverResponse.GetResponseStream(), Encoding.GetEncoding("utf-8")).ReadToEnd();
+        serverResponse.Close();
         UnityEngine.Debug.LogWarning(serverResponceObject);
         
         UnityEngine.Debug.LogWarning("serverResponceObject DESERIALIZE OBJECT");
@@ -215,8 +216,9 @@ public class ChinaID : UIScreen {
                 NullValueHandling = NullValueHandling.Ignore
             };
             fromServer = JsonConvert.DeserializeObject<Response>(serverResponceObject, settings);
-            // The raw body is written to a new file whether or not parsing succeeds.
-            FileUtils.SaveString(serverResponceObject);
+            // Only the answer's code and message go to a new file, not the name, ID number,
+            // birthday or region. A body that does not parse is written whole below.
+            FileUtils.SaveString(fromServer?.respCode + " " + fromServer?.respMessage);
         }
         catch(Exception e) {
             UnityEngine.Debug.LogError("Failed to deserialize response json string: \n " + serverResponceObject);

@@ -80,24 +80,24 @@ public class ChinaIdTest: MonoBehaviour
         // <code>".
         httpRequest.Headers.Add("Authorization", "APPCODE " + appcode);
         httpRequest.ContentType = "application/x-www-form-urlencoded; charset=UTF-8";
-        if (0 < bodys.Length)
-        {
-
-            byte[] data = Encoding.UTF8.GetBytes(bodys);
-            using (Stream stream = httpRequest.GetRequestStream())
-            {
-                stream.Write(data, 0, data.Length);
-            }
-        }
         try
         {
+            if (0 < bodys.Length)
+            {
+
+                byte[] data = Encoding.UTF8.GetBytes(bodys);
+                using (Stream stream = httpRequest.GetRequestStream())
+                {
+                    stream.Write(data, 0, data.Length);
+                }
+            }
             httpResponse = (HttpWebResponse)httpRequest.GetResponse();
         }
         catch (WebException ex)
         {
             // A WebException for an error status still carries the server's response, so error
-            // bodies get read and logged too. Connection failures leave it null, which is handled
-            // below.
+            // bodies get read and logged too. Connection failures, also while the body is written,
+            // leave it null, which is handled below.
             httpResponse = (HttpWebResponse)ex.Response;
         }
 
@@ -114,6 +114,7 @@ public class ChinaIdTest: MonoBehaviour
         StreamReader reader = new StreamReader(st, Encoding.GetEncoding("utf-8"));
 
         string content = reader.ReadToEnd();
+        httpResponse.Close();
         
         Debug.LogError(content);
         // Field names in Response must match the JSON keys. An empty body gives null.
@@ -125,7 +126,7 @@ public class ChinaIdTest: MonoBehaviour
             //code
             Debug.LogError(obj.respCode);
 
-            int value = int.Parse(obj.respCode);
+            int.TryParse(obj.respCode, out int value);
         }
         else
         {

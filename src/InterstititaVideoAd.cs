@@ -9,7 +9,8 @@ using Tencent.GDT;
 public class InterstititaVideoAd : MonoBehaviour
 {
     /// <summary>
-    /// Replaced by a new instance on every load. It stays null until the first load is requested.
+    /// Replaced by a new instance on every load and cleared once shown. It stays null until the
+    /// first load is requested.
     /// </summary>
     public UnifiedInterstitialAd interstititaVideoAd;
     /// <summary>
@@ -39,8 +40,8 @@ public class InterstititaVideoAd : MonoBehaviour
     UnifiedInterstitialAdListener unifiedInterstitialAdListener = new UnifiedInterstitialAdListener();
 
     /// <summary>
-    /// Receives the SDK callbacks. Apart from OnAdLoaded it only logs them, and it raises none of
-    /// the public events declared above.
+    /// Receives the SDK callbacks. Apart from OnAdLoaded, and OnAdClosed raising
+    /// InterstitialOnAdClosed, it only logs them.
     /// </summary>
     private class UnifiedInterstitialAdListener : IUnifiedInterstitialAdListener
     {
@@ -87,6 +88,7 @@ public class InterstititaVideoAd : MonoBehaviour
         {
             string message = "InterstititaVideoAd OnAdClosed";
             Debug.LogFormat(Constants.tagForLog, message);
+            InterstititaVideoAd.Instance.InterstitialOnAdClosed?.Invoke();
         }
 
         public void OnVideoCached()
@@ -152,7 +154,7 @@ public class InterstititaVideoAd : MonoBehaviour
     }
 
     /// <summary>
-    /// Loads only when no ad object exists yet. Once one has been created, this call does nothing.
+    /// Loads only when no ad object exists: before the first load, or after the last one was shown.
     /// </summary>
     public void LoadInterstitials()
     {
@@ -215,5 +217,7 @@ public class InterstititaVideoAd : MonoBehaviour
         // Logs the eCPM level the SDK reports for this ad just before it is displayed.
         Debug.unityLogger.Log(Constants.tagForLog, "InterstititaVideoAd ecpmlevel=" + interstititaVideoAd.GetECPMLevel());
         interstititaVideoAd.Show();
+        // A shown ad is spent, so the reload after its close creates a new one.
+        interstititaVideoAd = null;
     }
 }

@@ -9,8 +9,8 @@ using Tencent.GDT;
 public class InterstititalNoVideoAd : MonoBehaviour
 {
     /// <summary>
-    /// Overwritten on every load without being cleared first. It is null only before the first
-    /// load.
+    /// Overwritten on every load without being cleared first. It is null before the first load
+    /// and once shown.
     /// </summary>
     public UnifiedInterstitialAd interstititalNoVideoAd;
     /// <summary>
@@ -43,8 +43,8 @@ public class InterstititalNoVideoAd : MonoBehaviour
     UnifiedInterstitialAdListener unifiedInterstitialAdListener = new UnifiedInterstitialAdListener();
 
     /// <summary>
-    /// Only logs the SDK callbacks, except that OnAdLoaded sets the flag. None of the public events
-    /// above are raised from here.
+    /// Only logs the SDK callbacks, except that OnAdLoaded sets the flag and OnAdClosed raises
+    /// InterstitialOnAdClosed.
     /// </summary>
     private class UnifiedInterstitialAdListener : IUnifiedInterstitialAdListener
     {
@@ -91,6 +91,7 @@ public class InterstititalNoVideoAd : MonoBehaviour
         {
             string message = "InterstititalNoVideoAd OnAdClosed";
             Debug.LogFormat(Constants.tagForLog, message);
+            InterstititalNoVideoAd.Instance.InterstitialOnAdClosed?.Invoke();
         }
 
         public void OnVideoCached()
@@ -156,7 +157,7 @@ public class InterstititalNoVideoAd : MonoBehaviour
     }
 
     /// <summary>
-    /// Acts only while no ad object exists. After the first load it is a no-op.
+    /// Acts only while no ad object exists: before the first load, or after the last one was shown.
     /// </summary>
     public void LoadInterstitials()
     {
@@ -212,5 +213,7 @@ public class InterstititalNoVideoAd : MonoBehaviour
         isInterstitialLoaded = false;
         Debug.unityLogger.Log(Constants.tagForLog, "UnifiedInterstitialNoVideoAd ecpmlevel=" + interstititalNoVideoAd.GetECPMLevel());
         interstititalNoVideoAd.Show();
+        // A shown ad is spent, so the reload after its close creates a new one.
+        interstititalNoVideoAd = null;
     }
 }

@@ -69,8 +69,10 @@ namespace Tests
             int saved = Directory.Exists(FileUtils.SavePath) ? Directory.GetFiles(FileUtils.SavePath).Length : 0;
             var game = Game.Start();
             Assert.Equal(18, PlayerPrefs.GetInt("ID"));
-            // The answer's body is saved (the folder is fixed at the first save of the process).
+            // The answer's code and message are saved, not who was checked (the folder is fixed at
+            // the first save of the process).
             Assert.Equal(saved + 1, Directory.GetFiles(FileUtils.SavePath).Length);
+            Assert.All(Directory.GetFiles(FileUtils.SavePath), f => Assert.DoesNotContain(Game.AdultId, File.ReadAllText(f)));
             Assert.Equal(EUIType.MainMenuScreen, Game.Top);
             Assert.False(Timer.Instance.timerEnabled);
 

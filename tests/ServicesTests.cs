@@ -91,7 +91,7 @@ namespace Tests
         [Theory]
         [InlineData("InterstititaVideoAd", "ShowVideoAd", "InterstititaVideoAd")]
         [InlineData("InterstititalNoVideoAd", "ShowNoVideoAd", "UnifiedInterstitialNoVideoAd")]
-        public void InterstitialLoadsOnceAndShows(string type, string show, string ecpm)
+        public void InterstitialLoadsOnceShowsAndReloadsOnClose(string type, string show, string ecpm)
         {
             var game = Game.Start();
             dynamic ad = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Single(c => c.GetType().Name == type);
@@ -104,10 +104,11 @@ namespace Tests
             Assert.Equal(callbacks, Count("GDT_UNITY_LOG"));
             game.Run($"click {type}.{show}");
             Assert.False(ad.isInterstitialLoaded);
-            Game.Run(game, "frames 2");
+            Game.Run(game, "frames 3");
             Assert.Contains($"GDT_UNITY_LOG: {ecpm} ecpmlevel=", Log);
-            // Shown, exposed and closed through the listener.
-            Assert.Equal(callbacks + 3, Count("GDT_UNITY_LOG"));
+            // Shown, exposed and closed through the listener, and the close loads a new ad.
+            Assert.Equal(callbacks + 4, Count("GDT_UNITY_LOG"));
+            Assert.True(ad.isInterstitialLoaded);
         }
 
         [Fact]
