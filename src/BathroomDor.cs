@@ -73,4 +73,9 @@ public class BathroomDor : MonoBehaviour
 
         coroutine = null;
     }
+
+    private void OnDisable()
+    {
+        coroutine = null;
+    }
 }

@@ -31,8 +31,8 @@ public class DrillMachine : MonoBehaviour
     {
         if (collision.gameObject.CompareTag("Player"))
         {
-            // coroutine stays set through MoveDown and MoveUp, and is cleared only at the end of
-            // MoveUp.
+            // coroutine stays set through MoveDown and MoveUp, and is cleared at the end of MoveUp
+            // or when disabling stops the moves.
             if (coroutine == null)
             {
                 coroutine = StartCoroutine(MoveDown());
@@ -71,5 +71,10 @@ public class DrillMachine : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
         StartCoroutine(MoveUp());
+    }
+
+    private void OnDisable()
+    {
+        coroutine = null;
     }
 }

@@ -103,5 +103,9 @@ public class GarageCabinet : MonoBehaviour
 
     }
 
-
+    private void OnDisable()
+    {
+        // Disabling stops both swings; the right door's coroutine is the one a hit checks.
+        coroutineRight = null;
+    }
 }

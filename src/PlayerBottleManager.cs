@@ -363,7 +363,7 @@ public class PlayerBottleManager : MonoBehaviour
     {
         var vmag = body.velocity.magnitude;
 
-        if ((c.gameObject.layer & LayerMask.NameToLayer("Ground")) > 0)
+        if (c.gameObject.layer == LayerMask.NameToLayer("Ground"))
         {
             HapticFeedback.DoHaptic(HapticFeedback.HapticForce.Heavy);
             fsm.ChangeState(State.Died);

@@ -128,6 +128,9 @@ public class RoomColorizer : MonoBehaviour
         }
         else
         {
+            // Shows again what an override hid, except what the chroma flags hide.
+            wallRender.enabled = plintusRender.enabled = !(ChromaWall || ChromaKey);
+            floorRender.enabled = !(ChromaFloor || ChromaKey);
             wallRender.material.SetColor("_MainColor", logic.wallColor);
             wallRender.material.mainTexture = textureLogic;
             if (levelDef == null)

@@ -66,7 +66,7 @@ public class StopRightMover : InteractPrimitive
     }
 
     /// <summary>
-    /// Rotation is reset so a re-enabled shelf starts flat; the tween reference is only dropped.
+    /// Rotation is reset so a re-enabled shelf starts flat; OnDisable has killed any running turn.
     /// </summary>
     public override void OnEnable()
     {
@@ -81,6 +81,7 @@ public class StopRightMover : InteractPrimitive
         // Clearing the flag lets the shelf turn again after the next enable.
         triggered = false;
         body.rotation = Quaternion.identity;
+        tweenRot.Kill();
         tweenRot = null;
     }
 }

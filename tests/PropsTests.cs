@@ -162,6 +162,23 @@ namespace Tests
             Assert.Equal(name is "TableFalling" or "BoxerDrop", body != null && !body.isKinematic);
         }
 
+        [Theory]
+        [InlineData("DrillMachine", "play deflate", 1, 3)]
+        [InlineData("StopRightMover", "play Shelf_02", 60, 2)]
+        [InlineData("GarageCabinet", "play Shelf_02", 20, 2)]
+        [InlineData("BathroomDor", "play Shelf_02", 20, 2)]
+        public void APropDisabledMidMoveMovesAgainOnTheNextTouch(string name, string log, int frames, int plays)
+        {
+            Game.Start();
+            var prop = Near(name);
+            Host.Frames(frames);
+            prop.SetActive(false);
+            prop.SetActive(true);
+            Host.Frames(200);
+            Retouch(prop);
+            Assert.Equal(plays, Count(log));
+        }
+
         /// <summary>Freed to physics, a prop falls under gravity and comes to rest on what is below it.</summary>
         [Theory]
         [InlineData("TableFalling")]

@@ -99,6 +99,11 @@ namespace Tests
             Assert.True(walls[0].enabled);
             Assert.Equal("CustomWallpaper", walls[1].sharedMaterial.name);
             Assert.False(walls[2].enabled);
+            // With the wallpaper room off, the room enabled again shows its surfaces.
+            LevelsControl.Instance.Rooms[1].gameObject.SetActive(false);
+            LevelsControl.Instance.Rooms[2].gameObject.SetActive(false);
+            LevelsControl.Instance.Rooms[2].gameObject.SetActive(true);
+            Assert.True(walls[2].enabled);
         }
 
         [Fact]
@@ -246,15 +251,18 @@ namespace Tests
         [InlineData(0.69f, 0, false)]
         [InlineData(-0.69f, 0, false)]
         [InlineData(0, 0.99f, false)]
-        public void OnlyATouchFromAboveLands(float x, float y, bool lands)
+        [InlineData(0, -0.99f, true, 10)]
+        public void OnlyATouchFromAboveLands(float x, float y, bool lands, int layer = 0)
         {
             Game.Start();
             int landed = Bottle.TotalLanded;
 
-            Build.Box("Probe", null, Bottle.transform.position + new Vector3(x, y, 0), Vector3.one, Color.white);
+            // Layer 10 shares a bit with "Ground" (8), yet only "Ground" breaks the bottle.
+            Build.Box("Probe", null, Bottle.transform.position + new Vector3(x, y, 0), Vector3.one, Color.white).gameObject.layer = layer;
             Host.Frames(3);
 
             Assert.Equal(landed + (lands ? 1 : 0), Bottle.TotalLanded);
+            Assert.Equal(State.Grounded, PlayerBottleManager.ActiveState);
         }
 
         [Theory]
