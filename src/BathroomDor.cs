@@ -38,12 +38,13 @@ public class BathroomDor : MonoBehaviour
         Quaternion fromAngle = dor.rotation;
         Quaternion toAngle = Quaternion.Euler(dor.eulerAngles + byAngles);
         // Step size is frame time over duration: at 0.8 seconds and 60 fps, t grows by about 0.021
-        // per frame. The loop stops before t reaches 1, so the final angle is slightly short.
+        // per frame. The loop stops before t reaches 1, so the door is set to toAngle after it.
         for (var t = 0f; t < 1; t += Time.deltaTime / inTime)
         {
             dor.rotation = Quaternion.Slerp(fromAngle, toAngle, t);
             yield return new WaitForEndOfFrame();
         }
+        dor.rotation = toAngle;
 
         yield return new WaitForSeconds(1.5f);
         // Stores the close coroutine so the guard keeps blocking hits until closing ends.
@@ -61,6 +62,7 @@ public class BathroomDor : MonoBehaviour
             dor.rotation = Quaternion.Slerp(fromAngle, toAngle, t);
             yield return new WaitForEndOfFrame();
         }
+        dor.rotation = toAngle;
 
         if (water.activeSelf)
         {

@@ -16,16 +16,14 @@ public class CoolerFan : MonoBehaviour
 
     [SerializeField] private ParticleSystem windBlowParticles;
 
-    void Start()
+    void OnEnable()
     {
+        // Started on each enable, as OnDisable stops it.
         if (fanSoundEnabled)
         {
             MasterAudio.PlaySound3DAtTransformAndForget("ventilator", transform);
         }
-    }
 
-    void OnEnable()
-    {
         if (windBlowParticles != null)
         {
             windBlowParticles.Play();

@@ -17,7 +17,9 @@ public class Flamingo : MonoBehaviour
 
             SFX.Flamingo();
             // Zero vibrato with elasticity 1 gives a single squash of 0.25 on y that springs back
-            // over 0.5 seconds.
+            // over 0.5 seconds. A punch still running is completed first, so the new one starts
+            // from the rest scale.
+            transform.DOKill(true);
             transform.DOPunchScale(-scaleDown, 0.5f, 0, 1);
         }
     }

@@ -38,13 +38,13 @@ public class GarageCabinet : MonoBehaviour
         // open past its usual angle.
         var toAngle = Quaternion.Euler(dorRight.eulerAngles + byAngles);
 
-        // t stops below 1 and the door is never set to exactly toAngle, so each swing can stop
-        // short by one frame's step.
+        // t stops below 1, so the door is set to exactly toAngle after the loop.
         for (var t = 0f; t < 1; t += Time.deltaTime / inTime)
         {
             dorRight.rotation = Quaternion.Slerp(fromAngle, toAngle, t);
             yield return new WaitForEndOfFrame();
         }
+        dorRight.rotation = toAngle;
 
         yield return new WaitForSeconds(1.5f);
         // Reusing the field keeps it non-null through the close, which blocks a retrigger until
@@ -68,6 +68,7 @@ public class GarageCabinet : MonoBehaviour
             dorRight.rotation = Quaternion.Slerp(fromAngle, toAngle, t);
             yield return new WaitForEndOfFrame();
         }
+        dorRight.rotation = toAngle;
         coroutineRight = null;
 
     }
@@ -82,6 +83,7 @@ public class GarageCabinet : MonoBehaviour
             dorLeft.rotation = Quaternion.Slerp(fromAngle, toAngle, t);
             yield return new WaitForEndOfFrame();
         }
+        dorLeft.rotation = toAngle;
 
         yield return new WaitForSeconds(1.5f);
         coroutineLeft = StartCoroutine(CloseLeftDor(Vector3.up * -90, 0.8f));
@@ -99,6 +101,7 @@ public class GarageCabinet : MonoBehaviour
             dorLeft.rotation = Quaternion.Slerp(fromAngle, toAngle, t);
             yield return new WaitForEndOfFrame();
         }
+        dorLeft.rotation = toAngle;
         coroutineLeft = null;
 
     }

@@ -65,6 +65,8 @@ public class OpenPropsDoors : MonoBehaviour
             _transform.localPosition -= new Vector3(0f, 0f, Time.deltaTime * speed);
             yield return new WaitForEndOfFrame();
         }
+        // The loop stops past the rest z, so the shelf is put back on it.
+        _transform.localPosition = new Vector3(_transform.localPosition.x, _transform.localPosition.y, startPosZ);
         // The extra 1.5 second wait after closing keeps coroutine set, so a new hit cannot reopen
         // the shelf at once.
         yield return new WaitForSeconds(1.5f);
@@ -72,4 +74,8 @@ public class OpenPropsDoors : MonoBehaviour
         coroutine = null;
     }
 
+    private void OnDisable()
+    {
+        coroutine = null;
+    }
 }

@@ -9,6 +9,7 @@ public class SelfGame : MonoBehaviour
     Rigidbody rb;
 
     GameController gamePlay;     // ссылка на ~~~геймплей
+    System.IDisposable gamePlaySubscription;
 
     public int lastActionIndex = 0;
 
@@ -38,7 +39,7 @@ public class SelfGame : MonoBehaviour
         yield return new WaitUntil(() => GameController.Instance != null);     // получаем ссылку на ~~~геймплей
 
         gamePlay = GameController.Instance;     // кэшируем ссылку на ~~~геймплей
-        this.gamePlay.StateChangeAsObservable().Subscribe(OnGamePlayChange);
+        gamePlaySubscription = this.gamePlay.StateChangeAsObservable().Subscribe(OnGamePlayChange);
 
         // Replays the recorded delays in order first; once they run out, it switches to recording
         // new ones and stays in that mode, because each new delay raises Count and lastActionIndex
@@ -74,5 +75,11 @@ public class SelfGame : MonoBehaviour
 
             yield return new WaitForEndOfFrame();       // ждём конца кадра
         }
+    }
+
+    void OnDestroy()
+    {
+        // The controller outlives the bottle, so its subscription is released here.
+        gamePlaySubscription?.Dispose();
     }
 }

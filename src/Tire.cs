@@ -16,6 +16,8 @@ public class Tire : MonoBehaviour
             PlayerBottleManager.Instance.Punch();
 
             SFX.Tire();
+            // A punch still running is completed first, so the new one starts from the rest scale.
+            transform.DOKill(true);
             transform.DOPunchScale(-scaleDown, 0.5f, 0, 1);
         }
     }

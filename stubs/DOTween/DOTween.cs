@@ -196,6 +196,21 @@ namespace DG.Tweening
             return Tweener.V3(null, () => new Vector3(getter(), 0f, 0f), v => setter(v.x), new Vector3(endValue, 0f, 0f), duration);
         }
 
+        // Kills the target's tweens, first completing the ones with an end when asked; the number killed.
+        internal static int Kill(object target, bool complete)
+        {
+            var mine = tweens.FindAll(t => t.active && t.target == target);
+            foreach (var t in mine)
+            {
+                if (complete && t.loops >= 0)
+                {
+                    t.Advance(float.MaxValue);
+                }
+                t.Kill();
+            }
+            return mine.Count;
+        }
+
         internal static void Add(Tween t)
         {
             tweens.Add(t);
@@ -272,6 +287,8 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
+        public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
+
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
         {
             return Tweener.V3(target, () => target.localScale, v => target.localScale = v, endValue, duration);
