@@ -19,11 +19,16 @@ public class CamMode : MonoBehaviour
     
     private void Awake()
     {
-        // Subscribed for the object's lifetime; nothing here unsubscribes.
+        // Subscribed for the object's lifetime; OnDestroy unsubscribes.
         GameData.Instance.OnVipModeChanged += OnCamModeUpdated;
         
         _vipCamera = vipCamera.GetComponent<Camera>();
         _standardCamera = standardCamera.GetComponent<Camera>();
+    }
+
+    private void OnDestroy()
+    {
+        GameData.Instance.OnVipModeChanged -= OnCamModeUpdated;
     }
 
     private void OnCamModeUpdated(bool enabled)

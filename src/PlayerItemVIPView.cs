@@ -83,7 +83,10 @@ public class PlayerItemVIPView : MonoBehaviour
 
     private void ChangePlayerViewHide(bool isBlocked)
     {
-        // If the preview could not be built, modelMat is null and this throws.
+        // If the preview could not be built, there is no model to tint.
+        if (modelMat == null)
+            return;
+
         if (isBlocked)
         {
             modelMat.color = Color.black;

@@ -90,10 +90,13 @@ public class PlayerItemView : EnhancedScrollerCellView
     }
 
     /// <summary>
-    /// Blocked skins show as black silhouettes. This throws if the preview failed to build.
+    /// Blocked skins show as black silhouettes. Nothing is tinted if the preview failed to build.
     /// </summary>
     private void ChangePlayerViewHide(bool isBlocked)
     {
+        if (modelMat == null)
+            return;
+
         if (isBlocked)
         {
             modelMat.color = Color.black;

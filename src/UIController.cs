@@ -384,8 +384,8 @@ public class UIController : MonoBehaviour
 
 	private void Update()
 	{
-		// Holding Escape quits on any frame, before the per-screen handling below.
-		if (Input.GetKey(KeyCode.Escape))
+		// Releasing Escape on the main menu quits, before the per-screen handling below.
+		if (Input.GetKeyUp(KeyCode.Escape) && TopScreen != null && TopScreen.ScreenType == EUIType.MainMenuScreen)
 		{
 			Application.Quit();
 		}

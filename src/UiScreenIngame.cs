@@ -11,7 +11,7 @@ public class UiScreenIngame : UIScreen
 
     protected override void OnAwake()
     {
-        // Subscriptions are added with no matching removal in the shown code.
+        // Subscriptions are removed in OnDestroy.
         NSGameData.GameData.Instance.OnAddGems += OnCurrencyAdd;
         NSGameData.GameData.Instance.OnDeductGems += OnCurrencyDeduct;
         UpdateCurrency();
@@ -24,6 +24,12 @@ public class UiScreenIngame : UIScreen
             pos.y = -130;
             r.anchoredPosition = pos;
         }
+    }
+
+    private void OnDestroy()
+    {
+        NSGameData.GameData.Instance.OnAddGems -= OnCurrencyAdd;
+        NSGameData.GameData.Instance.OnDeductGems -= OnCurrencyDeduct;
     }
 
     private void OnCurrencyAdd(int amountToAdd)

@@ -51,6 +51,12 @@ public class UiScreenMain : UIScreen {
         GameData.Instance.OnChangeVip += OnVipUpdate;
     }
 
+    private void OnDestroy() {
+        GameData.Instance.OnChangeGems -= OnChangeCurrency;
+        GameData.Instance.OnDisableAds -= OnAdsDisable;
+        GameData.Instance.OnChangeVip -= OnVipUpdate;
+    }
+
     public void OnStartClick() {
         StateGameManager.Instance.PlayStart();
     }

@@ -58,13 +58,19 @@ public class UiScreenVitrine : UIScreen
 
     protected override void OnAwake()
     {
-        // Subscribed in OnAwake and never removed in the code here.
+        // Subscribed in OnAwake and removed in OnDestroy.
         GameData.Instance.OnChangeGems += OnCurrencyChanged;
         AdsController.Instance.OnRewardedLoaded += OnAdGetLoaded;
 
         string ad_reward = RemoteSettingsProvider.Instance.SHOP_COINS_AD_VALUE.ToString();
         ad_value_text.text = ad_reward;
         flying_gems_text.text = "+"+ ad_reward;
+    }
+
+    private void OnDestroy()
+    {
+        GameData.Instance.OnChangeGems -= OnCurrencyChanged;
+        AdsController.Instance.OnRewardedLoaded -= OnAdGetLoaded;
     }
 
     private void OnAdGetLoaded()

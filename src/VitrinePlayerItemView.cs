@@ -134,7 +134,7 @@ public class VitrinePlayerItemView : MonoBehaviour,  IPointerClickHandler
     
     private void ChangePlayerViewHide(bool isUnlocked)
     {
-        if (_playerData.PlayerType == EPlayerType.NoneBottle)
+        if (_playerData.PlayerType == EPlayerType.NoneBottle || modelMat == null)
             return;
             
         if (isUnlocked)

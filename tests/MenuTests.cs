@@ -200,19 +200,38 @@ namespace Tests
         public void EscapeReleasedReturnsFromTheShopVipRateAndMap(EUIType open, EUIType after)
         {
             var game = Game.Start();
-            Game.Run(game, "click UIController.ShowWindow " + open, "key Escape 0");
+            Game.Run(game, "click UIController.ShowWindow " + open, "key Escape");
             Assert.Equal(after, Game.Top);
             Assert.False(Host.QuitRequested);
         }
 
         [Fact]
-        public void EscapeGoesBackFromTheConsentSelectPageAndQuitsWhenHeld()
+        public void EscapeGoesBackFromTheConsentSelectPageAndQuitsOnlyFromTheMainMenu()
         {
             var game = Game.Fresh();
-            Game.Run(game, "click Next", "click Next", "key Escape 0");
+            Game.Run(game, "click Next", "click Next", "key Escape");
             Assert.Equal(UiScreenHello.PageType.Description, ((UiScreenHello)UIController.Instance.TopScreen).CurrentPage);
-            Assert.False(game.Run("key Escape"));
+            Assert.True(game.Run("key Escape"));
+            Assert.False(Game.Start().Run("key Escape"));
             Assert.Contains("Application.Quit", Game.Log.ToString());
+        }
+
+        [Fact]
+        public void ADestroyedSceneHearsNoMoreGemOrVipModeChanges()
+        {
+            var game = Game.Start();
+            GameData.Instance.Set("isVip", true);
+            GameData.Instance.VipEnabled = false;
+            var menuGems = Named<Text>(game, "Gems");
+            Game.Run(game, "click Shop", "frames 2");
+            var shopGems = Named<Text>(game, "Gems");
+            var camera = CamMode.ActiveCamera;
+            Object.Destroy(game.Scene);
+            Host.Frame();
+            GameData.Instance.AddCurrency(5);
+            GameData.Instance.VipEnabled = true;
+            Assert.Equal(new[] { "0", "0" }, new[] { menuGems.text, shopGems.text });
+            Assert.Same(camera, CamMode.ActiveCamera);
         }
 
         [Theory]
@@ -266,7 +285,10 @@ namespace Tests
         public void LayoutFollowsTheScreen(int w, int h, int gap, float fov, bool narrow)
         {
             var game = Game.Start(setup: () => Host.SetScreen(w, h, new Rect(0, 0, w, h - gap)));
-            Assert.Equal(gap, ((RectTransform)UIController.Instance.ScreensRoot.transform).offsetMin.y, 2);
+            // The top edge clears the notch; the bottom stays where the scene puts it (a 100-unit root).
+            var root = (RectTransform)UIController.Instance.ScreensRoot.transform;
+            Assert.Equal(-gap, root.offsetMax.y, 2);
+            Assert.Equal(-50, root.offsetMin.y, 2);
             Assert.Equal(fov, CamMode.ActiveCamera.fieldOfView, 1);
             Assert.Equal(narrow ? -160 : 0, Named<RectTransform>(game, "TopPanel").anchoredPosition.y);
             game.Run("tap");

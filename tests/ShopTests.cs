@@ -197,9 +197,9 @@ namespace Tests
         }
 
         [Fact]
-        public void PreviewsShowTheSkinModelTintedByState()
+        public void PreviewsShowTheSkinModelTintedByStateOrNoneWithoutItsData()
         {
-            Game.Start();
+            Shop();
             var players = (PlayersSettings)PlayerBottleManager.Instance.Get("_playersSettings");
             var root = Build.Go("Previews", null);
             root.SetActive(false);
@@ -230,6 +230,15 @@ namespace Tests
             vip.Init(Bottle6);
             Host.Frame();
             Assert.Equal("Model_Bottle6(Clone)", vip.GetComponentsInChildren<MeshRenderer>().Single().name);
+
+            // NoneBottle has no entry in the settings, nor has any skin in empty settings.
+            vip.Init(NoneBottle);
+            cell.UpdateByData(new PlayerItemData { PlayerData = new PlayerData { PlayerType = NoneBottle } });
+            var tile = Tile(Bottle1).Set("_playersSettings", ScriptableObject.CreateInstance<PlayersSettings>());
+            tile.Init(Tile(Bottle2).PlayerData);
+            Host.Frame();
+            Assert.Empty(root.GetComponentsInChildren<MeshRenderer>());
+            Assert.Null(tile.GetComponentInChildren<MeshRenderer>());
         }
 
         [Theory]

@@ -136,5 +136,17 @@ namespace UnityEngine
                 anchoredPosition = new Vector2(anchoredPosition.x + dx * (1f - pivot.x), anchoredPosition.y + dy * (1f - pivot.y));
             }
         }
+
+        // Moving the upper-right edge by d grows the size by d and moves the pivot point by d * pivot.
+        public Vector2 offsetMax
+        {
+            get => new Vector2(anchoredPosition.x + sizeDelta.x * (1f - pivot.x), anchoredPosition.y + sizeDelta.y * (1f - pivot.y));
+            set
+            {
+                float dx = value.x - offsetMax.x, dy = value.y - offsetMax.y;
+                sizeDelta = new Vector2(sizeDelta.x + dx, sizeDelta.y + dy);
+                anchoredPosition = new Vector2(anchoredPosition.x + dx * pivot.x, anchoredPosition.y + dy * pivot.y);
+            }
+        }
     }
 }
