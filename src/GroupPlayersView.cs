@@ -32,7 +32,7 @@ public class GroupPlayersView : EnhancedScrollerCellView
     {
         // Unhooks the previous page so a refresh of that page no longer reaches this recycled
         // cell.
-        if(bottleItems != null && _buyGroupPlayersData != null)
+        if(bottleItems != null && _buyGroupPlayersData != null && _buyGroupPlayersData.onRefresh == OnDataRefreshed)
         {
             _buyGroupPlayersData.onRefresh = null;
         }

@@ -47,6 +47,7 @@ public class PlayerItemVIPView : MonoBehaviour
         {
             Destroy(modelObj);
             modelObj = null;
+            Destroy(modelMat);
             modelMat = null;
         }
 

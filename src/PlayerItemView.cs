@@ -56,6 +56,7 @@ public class PlayerItemView : EnhancedScrollerCellView
         {
             Destroy(modelObj);
             modelObj = null;
+            Destroy(modelMat);
             modelMat = null;
         }
 

@@ -67,8 +67,8 @@ public class SettingsBack : MonoBehaviour {
         }
     }
     /// <summary>
-    /// Instant collapse without tweens. It stops the button coroutine, clears both flags and zeros
-    /// every scale, so the panel always starts closed.
+    /// Instant collapse without tweens. It stops the button coroutine and running tweens, clears both
+    /// flags and zeros every scale, so the panel always starts closed.
     /// </summary>
     public void ToLeftFast() {
         if(GameData.Instance.RateShowed) {
@@ -81,6 +81,11 @@ public class SettingsBack : MonoBehaviour {
         }
         rateButtonTransform.gameObject.SetActive(false);
         StopAllCoroutines();
+        settingsBg.DOKill();
+        soundButtonTransform.DOKill();
+        restorePurchaseButtonTransform.DOKill();
+        vibroButtonTransform.DOKill();
+        rateButtonTransform.DOKill();
         isTweening = false;
         isShow = false;
         settingsBg.sizeDelta = new Vector2(settingsBg.sizeDelta.x, 45f);
@@ -102,6 +107,7 @@ public class SettingsBack : MonoBehaviour {
         else {
             panelHeight = 390f;
         }
+        settingsBg.DOKill();
         settingsBg.sizeDelta = new Vector2(settingsBg.sizeDelta.x, 45f);
         soundButtonTransform.localScale = Vector3.zero;
         restorePurchaseButtonTransform.localScale = Vector3.zero;

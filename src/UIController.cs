@@ -189,7 +189,7 @@ public class UIController : MonoBehaviour
 			{
 				Instance.TopScreen.Off();
 				// After removing the top, the next one down becomes TopScreen and is turned on.
-				Instance.screenStack.Remove(Instance.TopScreen);
+				Instance.screenStack.RemoveAt(Instance.screenStack.Count - 1);
 			}
             if (Instance.TopScreen != null)
             {

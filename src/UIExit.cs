@@ -39,5 +39,7 @@ public class UIExit : UIScreen
 		AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
 		currentActivity.Call<bool>("moveTaskToBack", true);
+		currentActivity.Dispose();
+		unity.Dispose();
 	}
 }

@@ -41,7 +41,7 @@ public class UIRateUs : UIScreen
 
 	protected override void OnUpdateStart()
 	{
-		base.OnAwake();
+		base.OnUpdateStart();
 		currentVote = 0;
 		UpdateStars();
 		// Opening the dialog records that it was shown and saves, whether or not the player rates.

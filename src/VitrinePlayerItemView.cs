@@ -83,6 +83,8 @@ public class VitrinePlayerItemView : MonoBehaviour,  IPointerClickHandler
             
             adsCountRoot.SetActive(!isUnlocked);
         }
+        else
+            adsCountRoot.SetActive(false);
         
         borderImage.gameObject.SetActive(_playerData.PlayerType == NSGameData.GameData.Instance.CurrentPlayer);
         
@@ -98,6 +100,7 @@ public class VitrinePlayerItemView : MonoBehaviour,  IPointerClickHandler
         {
             Destroy(modelObj);
             modelObj = null;
+            Destroy(modelMat);
             modelMat = null;
         }
         

@@ -196,6 +196,13 @@ namespace DG.Tweening
             return Tweener.V3(null, () => new Vector3(getter(), 0f, 0f), v => setter(v.x), new Vector3(endValue, 0f, 0f), duration);
         }
 
+        internal static int Kill(object target)
+        {
+            var running = tweens.FindAll(t => t.active && t.target == target);
+            running.ForEach(t => t.Kill());
+            return running.Count;
+        }
+
         internal static void Add(Tween t)
         {
             tweens.Add(t);
@@ -272,6 +279,9 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
+        // Kills the target's tweens where they stand, as DOTween's DOKill without completing them.
+        public static int DOKill(this Component target) => DOTween.Kill(target);
+
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
         {
             return Tweener.V3(target, () => target.localScale, v => target.localScale = v, endValue, duration);

@@ -210,7 +210,7 @@ namespace UnityEngine
         public static void Vibrate() => Console.WriteLine("Handheld.Vibrate");
     }
 
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         readonly string className;
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
@@ -226,6 +226,9 @@ namespace UnityEngine
             Console.WriteLine($"AndroidJava: {className}.{fieldName}");
             return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(className + "." + fieldName) : default;
         }
+
+        // No Java reference is held here, so there is nothing to release.
+        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
