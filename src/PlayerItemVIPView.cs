@@ -47,6 +47,7 @@ public class PlayerItemVIPView : MonoBehaviour
         {
             Destroy(modelObj);
             modelObj = null;
+            Destroy(modelMat);
             modelMat = null;
         }
 
@@ -83,7 +84,10 @@ public class PlayerItemVIPView : MonoBehaviour
 
     private void ChangePlayerViewHide(bool isBlocked)
     {
-        // If the preview could not be built, modelMat is null and this throws.
+        // If the preview could not be built, there is no model to tint.
+        if (modelMat == null)
+            return;
+
         if (isBlocked)
         {
             modelMat.color = Color.black;

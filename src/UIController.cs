@@ -189,7 +189,7 @@ public class UIController : MonoBehaviour
 			{
 				Instance.TopScreen.Off();
 				// After removing the top, the next one down becomes TopScreen and is turned on.
-				Instance.screenStack.Remove(Instance.TopScreen);
+				Instance.screenStack.RemoveAt(Instance.screenStack.Count - 1);
 			}
             if (Instance.TopScreen != null)
             {
@@ -384,8 +384,8 @@ public class UIController : MonoBehaviour
 
 	private void Update()
 	{
-		// Holding Escape quits on any frame, before the per-screen handling below.
-		if (Input.GetKey(KeyCode.Escape))
+		// Releasing Escape on the main menu quits, before the per-screen handling below.
+		if (Input.GetKeyUp(KeyCode.Escape) && TopScreen != null && TopScreen.ScreenType == EUIType.MainMenuScreen)
 		{
 			Application.Quit();
 		}
