@@ -16,14 +16,16 @@ public class CoolerFan : MonoBehaviour
 
     [SerializeField] private ParticleSystem windBlowParticles;
 
-    void OnEnable()
+    void Start()
     {
-        // Started on each enable, as OnDisable stops it.
         if (fanSoundEnabled)
         {
             MasterAudio.PlaySound3DAtTransformAndForget("ventilator", transform);
         }
+    }
 
+    void OnEnable()
+    {
         if (windBlowParticles != null)
         {
             windBlowParticles.Play();

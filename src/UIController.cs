@@ -384,12 +384,6 @@ public class UIController : MonoBehaviour
 
 	private void Update()
 	{
-		// Releasing Escape on the main menu quits, before the per-screen handling below.
-		if (Input.GetKeyUp(KeyCode.Escape) && TopScreen != null && TopScreen.ScreenType == EUIType.MainMenuScreen)
-		{
-			Application.Quit();
-		}
-
 		// THIS WILL KEY OFF UP SO IT WONT BE CALLED ANY TIME IT HOLDS DOWN
 		// DON'T USE GetKey()
 		// ALSO BACK KEY IN ANDROID (WHICH ESCAPE IS MAPPED TO) IS NOT
@@ -408,7 +402,10 @@ public class UIController : MonoBehaviour
 					case EUIType.GamePlayHUD:
 					case EUIType.SecondChanceScreen:
 					case EUIType.WaitingScreen:
+					default:
 						{
+							// Releasing Escape quits wherever the screen on top takes no Back.
+							Application.Quit();
 							break;
 						}
 					case EUIType.ShopScreen:
@@ -422,11 +419,15 @@ public class UIController : MonoBehaviour
 					case EUIType.GdprScreen:
 					{
 						// On the consent screen Back only moves from the Select page to
-						// Description; other pages ignore it.
+						// Description; other pages quit.
 						UiScreenHello currentScreen = (UiScreenHello)TopScreen;
 						if(currentScreen.CurrentPage == UiScreenHello.PageType.Select)
 						{
 							currentScreen.DescriptionCanvOn();
+						}
+						else
+						{
+							Application.Quit();
 						}
 							break;
 					}

@@ -202,17 +202,17 @@ namespace Tests
             var game = Game.Start();
             Game.Run(game, "click UIController.ShowWindow " + open, "key Escape");
             Assert.Equal(after, Game.Top);
-            Assert.False(Host.QuitRequested);
+            // A screen that takes no Back, such as the pause screen, quits.
+            Assert.Equal(open == after, Host.QuitRequested);
         }
 
         [Fact]
-        public void EscapeGoesBackFromTheConsentSelectPageAndQuitsOnlyFromTheMainMenu()
+        public void EscapeGoesBackFromTheConsentSelectPageAndQuitsElsewhere()
         {
             var game = Game.Fresh();
             Game.Run(game, "click Next", "click Next", "key Escape");
             Assert.Equal(UiScreenHello.PageType.Description, ((UiScreenHello)UIController.Instance.TopScreen).CurrentPage);
-            Assert.True(game.Run("key Escape"));
-            Assert.False(Game.Start().Run("key Escape"));
+            Assert.False(game.Run("key Escape"));
             Assert.Contains("Application.Quit", Game.Log.ToString());
         }
 
