@@ -15,13 +15,13 @@ public class CamFov : MonoBehaviour
      float hFovRads;
      void Start()
      {
-         float aspect = (float)defaultWidth/(float)defaultHeight;
+         float aspect = (float)defaultWidth/defaultHeight;
          float fovRads = defaultFov * Mathf.Deg2Rad;
          // Turns the design's vertical field of view into a horizontal angle; at 60 degrees and
          // 0.5625 aspect this gives about 36 degrees.
          hFovRads = 2 * Mathf.Atan(Mathf.Tan(fovRads/2) * aspect);
  
-         float curAspect = (float)Screen.width/(float)Screen.height;
+         float curAspect = (float)Screen.width/Screen.height;
          // Back to vertical for the real aspect; narrower screens get a larger value, about 65
          // degrees at 0.5.
          float curFovRads = 2 * Mathf.Atan(Mathf.Tan(hFovRads/2) / curAspect);

@@ -35,7 +35,7 @@ public class CamTrack : MonoBehaviour
         {
             // Height over width, e.g. 1920/1080 = 1.78; with a 16:9 source the factor is 1, and on
             // taller screens it drops below 1.
-            float currentAspect = (float)Screen.height / (float)Screen.width;
+            float currentAspect = (float)Screen.height / Screen.width;
             float difference = (sourceAspect.y / sourceAspect.x) / currentAspect;
             // Applied once in Start; running it again would compound the scaling.
             offset *= difference;

@@ -76,7 +76,7 @@ public class UIController : MonoBehaviour
 			Debug.LogFormat("{0}   {1}", Screen.width, Screen.height);
 			// Example: 1080x2340 gives about 2.17, which IsNarrowScreen compares against
 			// SCREEN_ASPECT_RATIO_LIMIT.
-			currentAspectRatio = (float)Screen.height / (float)Screen.width;
+			currentAspectRatio = (float)Screen.height / Screen.width;
 		}
 
 		if( !Profile.PlayerProfile.FirstStart)
