@@ -203,13 +203,13 @@ public class InterstititaVideoAd : MonoBehaviour
     {
         if (interstititaVideoAd == null)
         {
-            string str = "Before load InterstititaVideoAd";
+            string message = "Before load InterstititaVideoAd";
             if (isInterstitialLoaded)
             {
-                str = "Wait Until InterstititaVideoAd will be loaded";
+                message = "Wait Until InterstititaVideoAd will be loaded";
                 LoadVideoAd();
             }
-            Debug.unityLogger.Log(Constants.tagForLog, str);
+            Debug.unityLogger.Log(Constants.tagForLog, message);
             return;
         }
         // Marked not loaded before showing, so the same ad is not reported ready again.

@@ -200,13 +200,13 @@ public class InterstititalNoVideoAd : MonoBehaviour
     {
         if (interstititalNoVideoAd == null)
         {
-            string str = "Before load interstititalNoVideoAd";
+            string message = "Before load interstititalNoVideoAd";
             if (isInterstitialLoaded)
             {
-                str = "Wait Until interstititalNoVideoAd will be loaded";
+                message = "Wait Until interstititalNoVideoAd will be loaded";
                 LoadNoVideoAd();
             }
-            Debug.unityLogger.Log(Constants.tagForLog, str);
+            Debug.unityLogger.Log(Constants.tagForLog, message);
             return;
         }
         // Cleared before display so the shown ad is not treated as ready again.

@@ -89,9 +89,9 @@ public class RewardVideoAds : MonoBehaviour
         public void OnError(AdError error)
         {
             Instance.OnError?.Invoke(error);
-            int num = error.GetErrorCode();
-            string str = error.GetErrorMsg();
-            Debug.Log("OnError" + str + "Error_Code:" + num);
+            int errorCode = error.GetErrorCode();
+            string errorMessage = error.GetErrorMsg();
+            Debug.Log("OnError" + errorMessage + "Error_Code:" + errorCode);
         }
     }
 
@@ -184,16 +184,16 @@ public class RewardVideoAds : MonoBehaviour
     {
         if (rewardVideoAd == null)
         {
-            string str = "Before load rewardVideoAd";
+            string message = "Before load rewardVideoAd";
             if (isLoaded || isCached)
             {
                 isLoaded = false;
                 isCached = false;
-                str = "Wait Until rewardVideoAd will be loaded";
+                message = "Wait Until rewardVideoAd will be loaded";
                 LoadRewardVideoAd();
             }
-            Debug.LogError(str);
-            Debug.unityLogger.Log(Constants.tagForLog, str);
+            Debug.LogError(message);
+            Debug.unityLogger.Log(Constants.tagForLog, message);
 
             return;
         }
