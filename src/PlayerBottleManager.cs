@@ -281,9 +281,6 @@ public class PlayerBottleManager : MonoBehaviour
                 stabilizeArmed = true;
             }
 
-            var w = body.angularVelocity;
-            var dt = Time.deltaTime;
-
             if (stabilizeArmed && angle < tmpAngle)
             {
                 //Corecting angularVelocity to avoid overshooting
@@ -361,8 +358,6 @@ public class PlayerBottleManager : MonoBehaviour
 
     private void OnCollisionEnter(Collision c)
     {
-        var vmag = body.velocity.magnitude;
-
         if (c.gameObject.layer == LayerMask.NameToLayer("Ground"))
         {
             HapticFeedback.DoHaptic(HapticFeedback.HapticForce.Heavy);
@@ -383,14 +378,14 @@ public class PlayerBottleManager : MonoBehaviour
         if (angle > 15 && angle < 165 && lastCollideFrame != Time.frameCount)
         {
             HapticFeedback.DoHaptic(HapticFeedback.HapticForce.Medium);
-            var tmp = body.velocity;
+            var velocity = body.velocity;
             // Drops horizontal speed and spin, keeping vertical speed, so the bottle settles where
             // it touched.
-            tmp.x = 0;
+            velocity.x = 0;
 
             body.ResetInertiaTensor();
             body.inertiaTensorRotation = Quaternion.identity;
-            body.velocity = tmp;
+            body.velocity = velocity;
             body.angularVelocity = Vector3.zero;
 
             // Landing refills the allowed flips.
