@@ -157,20 +157,20 @@ public class GroupPlayersPanel : MonoBehaviour, IEnhancedScrollerDelegate
     {
         curItemsData.Clear();
 
-        GroupPlayersData testBuyGroupPlayersData = new GroupPlayersData();
-        testBuyGroupPlayersData.PlayerGroupType = EPlayerGroupType.ForCurrency;
-        testBuyGroupPlayersData.BottleDataList = forCurrencyBottleDataList.GetRange(0, 9);
-        curItemsData.Add(testBuyGroupPlayersData);
+        GroupPlayersData groupPlayersData = new GroupPlayersData();
+        groupPlayersData.PlayerGroupType = EPlayerGroupType.ForCurrency;
+        groupPlayersData.BottleDataList = forCurrencyBottleDataList.GetRange(0, 9);
+        curItemsData.Add(groupPlayersData);
 
-        testBuyGroupPlayersData = new GroupPlayersData();
-        testBuyGroupPlayersData.PlayerGroupType = EPlayerGroupType.ForCurrency;
-        testBuyGroupPlayersData.BottleDataList = forCurrencyBottleDataList.GetRange(9, 9);
-        curItemsData.Add(testBuyGroupPlayersData);
+        groupPlayersData = new GroupPlayersData();
+        groupPlayersData.PlayerGroupType = EPlayerGroupType.ForCurrency;
+        groupPlayersData.BottleDataList = forCurrencyBottleDataList.GetRange(9, 9);
+        curItemsData.Add(groupPlayersData);
 
-        testBuyGroupPlayersData = new GroupPlayersData();
-        testBuyGroupPlayersData.PlayerGroupType = EPlayerGroupType.ForAds;
-        testBuyGroupPlayersData.BottleDataList = forAdsBottleDataList;
-        curItemsData.Add(testBuyGroupPlayersData);
+        groupPlayersData = new GroupPlayersData();
+        groupPlayersData.PlayerGroupType = EPlayerGroupType.ForAds;
+        groupPlayersData.BottleDataList = forAdsBottleDataList;
+        curItemsData.Add(groupPlayersData);
 
         // The data must be rebuilt before the reload, because the scroller asks for cell count and
         // views during it.
@@ -229,7 +229,7 @@ public class GroupPlayersPanel : MonoBehaviour, IEnhancedScrollerDelegate
         ScrollTitleData titleData = titlesData.Find(x => x.PlayerGroupType == playerGroupType);
         listTitleImage.color = titleData.color;
         listTitleText.color = titleData.textColor;
-        listTitleText.text = LocalizationManager.GetTermTranslation(titleData.titleStr); ;
+        listTitleText.text = LocalizationManager.GetTermTranslation(titleData.titleStr);
 
         bgBlurImage.color = titleData.color;
     }

@@ -50,8 +50,6 @@ public class GroupPlayersView : EnhancedScrollerCellView
         // rather than added.
         _buyGroupPlayersData.onRefresh = OnDataRefreshed;
 
-        Transform bottleBtnRoot = bottlesRoot;
-
         // Old item views are destroyed before new ones are made, so a page never shows items
         // twice.
         foreach (VitrinePlayerItemView item in bottleItems)
@@ -62,8 +60,8 @@ public class GroupPlayersView : EnhancedScrollerCellView
 
         foreach (var haveBottle in _buyGroupPlayersData.BottleDataList)
         {
-            VitrinePlayerItemView bottleItem = Instantiate(bottleItemViewPrefab, bottleBtnRoot, false).GetComponent<VitrinePlayerItemView>();
-            bottleItem.transform.SetParent(bottleBtnRoot);
+            VitrinePlayerItemView bottleItem = Instantiate(bottleItemViewPrefab, bottlesRoot, false);
+            bottleItem.transform.SetParent(bottlesRoot);
             bottleItem.Init(haveBottle);
             bottleItem.onClick = OnPlayerClick;
             bottleItems.Add(bottleItem);
