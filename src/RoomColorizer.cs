@@ -108,8 +108,8 @@ public class RoomColorizer : MonoBehaviour
         Texture2D[] textures = manager.levelColors[0].configTextures;
         // Modulo cycles the palette by level, e.g. level 7 with 3 colours uses entry 1; an empty
         // array would divide by zero.
-        RoomColor logic = colors[levelIndex % colors.Length];
-        Texture2D textureLogic = textures[levelIndex % textures.Length];
+        RoomColor roomColor = colors[levelIndex % colors.Length];
+        Texture2D texture = textures[levelIndex % textures.Length];
 
         if (customMaterial != null)
         {
@@ -131,8 +131,8 @@ public class RoomColorizer : MonoBehaviour
             // Shows again what an override hid, except what the chroma flags hide.
             wallRender.enabled = plintusRender.enabled = !(ChromaWall || ChromaKey);
             floorRender.enabled = !(ChromaFloor || ChromaKey);
-            wallRender.material.SetColor("_MainColor", logic.wallColor);
-            wallRender.material.mainTexture = textureLogic;
+            wallRender.material.SetColor("_MainColor", roomColor.wallColor);
+            wallRender.material.mainTexture = texture;
             if (levelDef == null)
             {
                 levelDef = GetComponentInParent<LevelDef>();
@@ -163,13 +163,13 @@ public class RoomColorizer : MonoBehaviour
         // Rooms using the override keep the fixed floor and skirting colours set above.
         if (!overrideWallpaper)
         {
-            floorRender.material.color = logic.floorColor;
+            floorRender.material.color = roomColor.floorColor;
             if (plintusRender != null)
             {
-                plintusRender.material.color = logic.plintusColor;
+                plintusRender.material.color = roomColor.plintusColor;
             }else if(InitPlintusRenderer())
             {
-                plintusRender.material.color = logic.plintusColor;
+                plintusRender.material.color = roomColor.plintusColor;
             }
         }
     }

@@ -95,18 +95,18 @@ public class StateGameManager : MonoBehaviour {
     {
         get
         {
-            int IncomeEconomy_price = GameData.Instance.ProgressLvl;
+            int level = GameData.Instance.ProgressLvl;
             int income = 0;
             // A negative level falls through to 100.
-            if (IncomeEconomy_price >= 0 && IncomeEconomy_price < 5)
+            if (level >= 0 && level < 5)
             {
                 income = 25;
             }
-            else if (IncomeEconomy_price < 30)
+            else if (level < 30)
             {
                 income = 50;
             }
-            else if (IncomeEconomy_price < 60)
+            else if (level < 60)
             {
                 income = 75;
             }
