@@ -235,7 +235,7 @@ public class ChinaID : UIScreen {
 
             // Only respCode 0 counts as verified. A missing or non-numeric code goes to the popup
             // branch.
-            if(int.TryParse(fromServer.respCode, out int respCode1) && respCode1 == 0) {
+            if(int.TryParse(fromServer.respCode, out int respCode) && respCode == 0) {
                 UnityEngine.Debug.LogError($"age= " + fromServer.age);
 
                 // Age 18 or more stores ID = 18. A missing, unparsable or lower age stores 5 and

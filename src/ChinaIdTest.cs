@@ -118,15 +118,15 @@ public class ChinaIdTest: MonoBehaviour
         
         Debug.LogError(content);
         // Field names in Response must match the JSON keys. An empty body gives null.
-        Response obj = JsonConvert.DeserializeObject<Response>(content);
-        if (obj != null)
+        Response response = JsonConvert.DeserializeObject<Response>(content);
+        if (response != null)
         {
             //error
-            Debug.LogError(obj.respMessage);
+            Debug.LogError(response.respMessage);
             //code
-            Debug.LogError(obj.respCode);
+            Debug.LogError(response.respCode);
 
-            int.TryParse(obj.respCode, out int value);
+            int.TryParse(response.respCode, out int value);
         }
         else
         {

@@ -20,7 +20,7 @@ public class CompositeLevelsData
     public static void Save(List<CompositeLevel> levels)
     {		
 	//saving to the location of the resources
-        string path = "Assets/Resources/CompositeLevels.json";
+        string path = "Assets/Resources/" + dataName + dataExtension;
 		
         // Overwrites the file with one JSON object per line. Load depends on this line-per-level
         // layout. The path is relative to the project folder.
