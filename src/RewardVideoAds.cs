@@ -9,7 +9,7 @@ using Tencent.GDT;
 public class RewardVideoAds : MonoBehaviour
 {
     private RewardVideoAd rewardVideoAd;
-    ExampleRewardVideoADListener exampleRewardVideoADListener = new ExampleRewardVideoADListener();
+    RewardVideoAdListener rewardVideoAdListener = new RewardVideoAdListener();
 
     public bool isLoaded;
     public bool isCached;
@@ -30,7 +30,7 @@ public class RewardVideoAds : MonoBehaviour
         return false;
     }
 
-    private sealed class ExampleRewardVideoADListener : IRewardVideoAdListener
+    private sealed class RewardVideoAdListener : IRewardVideoAdListener
     {
         public void OnAdLoaded()
         {
@@ -146,7 +146,7 @@ public class RewardVideoAds : MonoBehaviour
     {
         rewardVideoAd = null;
         rewardVideoAd = new RewardVideoAd(Constants.rewardVideoPosId);
-        rewardVideoAd.SetListener(exampleRewardVideoADListener);
+        rewardVideoAd.SetListener(rewardVideoAdListener);
         // volumeOn is never changed, so videos are always requested unmuted.
         rewardVideoAd.SetVideoMuted(!volumeOn);
         if (!initiated)
@@ -166,7 +166,7 @@ public class RewardVideoAds : MonoBehaviour
         Debug.LogError(error);
         rewardVideoAd = null;
         rewardVideoAd = new RewardVideoAd(Constants.rewardVideoPosId);
-        rewardVideoAd.SetListener(exampleRewardVideoADListener);
+        rewardVideoAd.SetListener(rewardVideoAdListener);
         rewardVideoAd.SetVideoMuted(!volumeOn);
         if (!initiated)
         {
