@@ -420,10 +420,10 @@ public class UIController : MonoBehaviour
 					{
 						// On the consent screen Back only moves from the Select page to
 						// Description; other pages quit.
-						UiScreenHello currentScreen = (UiScreenHello)TopScreen;
-						if(currentScreen.CurrentPage == UiScreenHello.PageType.Select)
+						UiScreenHello helloScreen = (UiScreenHello)TopScreen;
+						if(helloScreen.CurrentPage == UiScreenHello.PageType.Select)
 						{
-							currentScreen.DescriptionCanvOn();
+							helloScreen.DescriptionCanvOn();
 						}
 						else
 						{
