@@ -60,7 +60,6 @@ public class CurrencyAnimating : MonoBehaviour
         // Emit starts the system, so isPlaying stays true while coins are alive.
         coinsParticles.Emit(50);
 
-        var timeStarted = Time.time;
         while (coinsParticles.isPlaying)
         {
 

@@ -131,8 +131,7 @@ public class UiScreenVitrine : UIScreen
 
     public void OnBtnGiftClick()
     {
-        RewardVideoAds rewV = RewardVideoAds.Instance;
-        if (rewV.IsLoaded())
+        if (RewardVideoAds.Instance.IsLoaded())
         {
             AppAnalytics.VideoAdsAvailable(AppAnalytics.AdType.rewarded, "gift_ads", "success");
         }
@@ -243,8 +242,7 @@ public class UiScreenVitrine : UIScreen
             }
             else if (playerData.groupType == EPlayerGroupType.ForAds)
             {
-                RewardVideoAds rewV = RewardVideoAds.Instance;
-                if (rewV.IsLoaded())
+                if (RewardVideoAds.Instance.IsLoaded())
                 {
                     AppAnalytics.VideoAdsAvailable(AppAnalytics.AdType.rewarded, "unlock_bottle", "success");
                 }
